@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class ArrayExtensions
+{
+    public static T RandomItem<T>(this T[] array)
+    {
+        // Int Range excludes the max, so it yields 0..Length-1; it throws on an empty array.
+        return array[UnityEngine.Random.Range(0, array.Length)];
+    }
+    public static T[] RandomArray<T>(this T[] array, int count)
+    {
+        T[] result = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            // Unique picks only when count is under the length; otherwise repeats are allowed so
+            // the loop always ends.
+            if (count < array.Length)
+            {
+                T t = array.RandomItem();
+                while (result.Contains(t))
+                    t = array.RandomItem();
+                result[i] = t;
+            }
+            else
+            {
+                result[i] = array.RandomItem();
+            }
+        }
+
+        return result;
+    }
+    public static T[] RandomArray<T>(this T[] array, int count, bool canRepeat)
+    {
+        T[] result = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            if (count < array.Length)
+            {
+                T t = array.RandomItem();
+                if (!canRepeat)
+                    while (result.Contains(t))
+                        t = array.RandomItem();
+                result[i] = t;
+            }
+            else
+            {
+                result[i] = array.RandomItem();
+            }
+        }
+
+        return result;
+    }
+
+    public static bool Contains<T>(this T[] array,T obj)
+    {
+        foreach (T v in array)
+        {
+            // Null entries never match, so unfilled slots of a reference-type array don't count as
+            // duplicates.
+            if (v!=null && v.Equals(obj))
+                return true;
+        }
+        return false;
+    }
+
+    public static Transform[] Childs(this Transform transform)
+    {
+        // Direct children only, in sibling order.
+        Transform[] t = new Transform[transform.childCount];
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            t[i] = transform.GetChild(i);
+        }
+        return t;
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+
+[RequiredAbility(typeof(AgressiveAbility),typeof(PathFindAbility),typeof(AttackAbility))]
+[Prefix("Босс", "Boss")]
+[TargetRefresh(refreshType = RefreshMask.Timer, refreshTime = 2, refreshMin = 0.2f, refreshMax = 5)]
+public class BossAbility : PassiveAbility
+{
+    Transform startPos;
+    AgressiveAbility agressiveAbility;
+    PathFindAbility pathFindAbility;
+
+    public float letGoRadius = 20;
+
+    public override void AbilityStart()
+    {
+        base.AbilityStart();
+        // A separate transform holds the start point so it can serve as a path target; it is
+        // parented to the marks container.
+        startPos = new GameObject("BossStartPos").transform;
+        startPos.position = animal.animalTransform.position;
+        startPos.SetParent(GameManager.Instance.mapMarksContainer);
+        agressiveAbility = GetAbility<AgressiveAbility>();
+        pathFindAbility = GetAbility<PathFindAbility>();
+    }
+
+    public override void Act()
+    {
+        base.Act();
+        // Only while not chasing: beyond letGoRadius the boss walks back to its start.
+        if (!agressiveAbility.activated)
+        {
+            float dist = Vector3.Distance(animal.animalTransform.position, startPos.position);
+            if (dist > letGoRadius)
+            {
+                pathFindAbility.SetTarget(agressiveAbility, startPos);
+                agressiveAbility.activated = false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Follows component enable state so the ability pauses while the object is disabled.
+    /// </summary>
+    private void OnEnable()
+    {
+        OnActivate();
+    }
+
+    private void OnDisable()
+    {
+        OnDeactivate();
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class CustomVariables
+{
+    public string name;
+    public float value;
+}

@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+[RequiredAbility(typeof(Health))]
+[Prefix("Всплески крови", null, PrefixAttribute.PrefixType.Show)]
+public class SplashBloodAbility : Ability
+{
+    Health health;
+
+    public override void AbilityStart()
+    {
+        // With blood turned off, the ability stays deactivated and never subscribes.
+        if (GamePrefabs.Prefabs.useBlood)
+        {
+            health = GetAbility<Health>();
+            health.Damaged += OnDamage;
+        }
+        else
+        {
+            AddDeactivator(this);
+        }
+
+        base.AbilityStart();
+    }
+
+    protected override void OnActivate()
+    {
+        base.OnActivate();
+        if (health != null)
+        {
+            // Subscribes again on every activation; OnDeactivate removes the handler to keep
+            // things balanced.
+            health.Damaged += OnDamage;
+        }
+    }
+
+    protected override void OnDeactivate()
+    {
+        base.OnDeactivate();
+        if (health != null)
+        {
+            health.Damaged -= OnDamage;
+        }
+    }
+
+    public void OnDamage(UnityEngine.Object source, Health health, string message)
+    {
+        var splash = (GameObject)Instantiate(GamePrefabs.Prefabs.bloodParticles.RandomItem(), 
+                                             animal.animalTransform.position, 
+                                             animal.animalTransform.rotation);
+        // Each splash is destroyed after five seconds.
+        Destroy(splash, 5f);
+    }
+}
