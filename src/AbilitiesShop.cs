@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameCore;
+using BralaRel;
 using Object = UnityEngine.Object;
 
 using AnalyticsPack;

@@ -113,7 +113,7 @@ public class AgesShop : ShopPanel
 		var i = ageItems[index];
 		if (i.bought)
 			return false;
-		if (GameCore.GameManager.Instance.Buy(i.price))
+		if (BralaRel.GameManager.Instance.Buy(i.price))
 		{
 			AnalyticsPack.Analytics.Instance.events.SendEventByName("Buy Item", "Age " + i.age.name, string.Empty);
 			i.bought = true;
@@ -140,7 +140,7 @@ public class AgesShop : ShopPanel
 			selected = -1;
 		}
 		selected++;
-		if (GameCore.GameManager.Instance.isAlternativeUI)
+		if (BralaRel.GameManager.Instance.isAlternativeUI)
 		{
 			// In the alternative UI, buy and grow are hidden until the current skin is bought.
 			var isSkinBought = SkinsShop.Instance.skins[SkinsShop.Instance.selectedSkin].bought;

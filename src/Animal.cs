@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GameCore;
+using BralaRel;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -304,7 +305,7 @@ public class Animal : MonoBehaviour
         }
 
         // Sheet name is the object name without the clone suffix plus "Abilities".
-        CloudAbilitiesData[] data = GoogleSheet.ReadSheet<CloudAbilitiesData>(GameManager.balanceSheetId, name.Replace(" (Clone)", string.Empty) + "Abilities");
+        CloudAbilitiesData[] data = CloudSheets.ReadSheet<CloudAbilitiesData>(GameManager.balanceSheetId, name.Replace(" (Clone)", string.Empty) + "Abilities");
         if (data != null)
         {
             foreach (CloudAbilitiesData cloudAbilityData in data)

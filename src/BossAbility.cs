@@ -1,4 +1,5 @@
 using UnityEngine;
+using BralaRel;
 
 [RequiredAbility(typeof(AgressiveAbility),typeof(PathFindAbility),typeof(AttackAbility))]
 [Prefix("Босс", "Boss")]

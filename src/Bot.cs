@@ -1,4 +1,5 @@
 using UnityEngine;
+using BralaRel;
 
 /// <summary>
 /// An animal spawned by BotManager; it keeps its area and spawn point so it can be unregistered on

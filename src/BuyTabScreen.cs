@@ -23,7 +23,7 @@ public class BuyTabScreen : MonoBehaviour
     public void Buy()
     {
         // The event is sent and the tab is marked bought only when GameManager.Buy returns true.
-        if (GameCore.GameManager.Instance.Buy(currentTab.price))
+        if (BralaRel.GameManager.Instance.Buy(currentTab.price))
         {
             Analytics.Instance.events.SendEventByName("Skill", currentTab.name, string.Empty);
             currentTab.Buy();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using BralaRel;
 
 /// <summary>
 /// Keeps the player's companion group: allies in trigger range become activators, Act recruits one

@@ -46,7 +46,7 @@ public class Health : StatAbility
     }
 
 
-    public bool ApplyDamage(UnityEngine.Object source, String message, float damage, bool isAttack, bool playSound = true)
+    public bool ApplyDamage(UnityEngine.Object source, String message, float damage, bool isAttack = false, bool playSound = true)
     {
 		// Returns false without harm once dead, so a kill is reported only once.
 		if(Value == 0)

@@ -285,7 +285,7 @@ public class HuntAbility : ActiveAbility
                     checkedBot = hit.collider.GetComponent<Bot>();
                     // Only bots that are small enough, still alive, not neutral and not carrying
                     // an ignored tag can be targets.
-                    if (checkedBot && checkedBot.size <= maximumEnemySize && checkedBot.GetAbility<Health>().Value > 0 && checkedBot.side != Bot.SideType.Neutral && !ignoredTags.Contains(checkedBot.tag))
+                    if (checkedBot && checkedBot.size <= maximumEnemySize && checkedBot.GetAbility<Health>().Value > 0 && checkedBot.side != Animal.Side.Neutral && !ignoredTags.Contains(checkedBot.tag))
                     {
                         var distance = (animalTransform.position - checkedBot.transform.position).sqrMagnitude;
                         if (minimalDistance == -1 || minimalDistance > distance)

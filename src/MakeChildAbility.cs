@@ -107,7 +107,7 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
         moveAbility.AddDeactivator(this);
 
         //female
-        var femaleMove = female.GetAbility<MoveAbility>();
+        BaseMoveAbility femaleMove = female.GetAbility<MoveAbility>();
         if (!femaleMove)
         {
             femaleMove = female.GetAbility<FlyAbility>();

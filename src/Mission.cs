@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GameCore;
+using BralaRel;
 using UnityEngine;
 
 public class Mission : MonoBehaviour

@@ -184,7 +184,7 @@ public class MoveAbility : BaseMoveAbility
 	{
 		base.OnActivate();
 		animal.useGravity = true;
-		Animator[] animators = animal.animators;
+		Animator[] animators = animal.animators.ToArray();
 		foreach (Animator animator in animators)
 		{
 			if (animator != null)
@@ -203,7 +203,7 @@ public class MoveAbility : BaseMoveAbility
 	{
 		animal.collisionCheckers.Remove(this);
 		base.OnDeactivate();
-		Animator[] animators = animal.animators;
+		Animator[] animators = animal.animators.ToArray();
 		foreach (Animator animator in animators)
 		{
 			if (animator != null)

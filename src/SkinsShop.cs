@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using AnalyticsPack;
 using GameCore;
+using BralaRel;
 
 [Serializable]
 public class Skin

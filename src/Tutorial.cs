@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using GameCore;
+using BralaRel;
 
 public class Tutorial : MonoBehaviour {
 	[ColorBackground(ColorBackground.ColorType.DebugOnly)]

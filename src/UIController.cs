@@ -312,7 +312,7 @@ public class UIController : MonoBehaviour
     /// Each sprite keys one reusable bar. A second call with the same sprite stops the running
     /// coroutine and restarts the timer instead of creating a duplicate bar.
     /// </summary>
-    public void ShowProgress(Sprite sprite, float targetValue, float duration, bool ignoreTimeScale)
+    public void ShowProgress(Sprite sprite, float targetValue, float duration = 1f, bool ignoreTimeScale = false)
     {
         if (progressBars.ContainsKey(sprite))
         {
@@ -370,7 +370,7 @@ public class UIController : MonoBehaviour
     /// <summary>
     /// Creates the bar if it is missing and stops its timer, but leaves its visibility as it is.
     /// </summary>
-    public void ResetProgressBar(Sprite sprite, float value)
+    public void ResetProgressBar(Sprite sprite, float value = 0f)
     {
         if (!progressBars.ContainsKey(sprite))
         {
@@ -386,7 +386,7 @@ public class UIController : MonoBehaviour
 
     }
 
-    public void ShowProgressBar(Sprite sprite, float startValue, float targetValue, float duration, bool ignoreTimeScale)
+    public void ShowProgressBar(Sprite sprite, float startValue, float targetValue, float duration, bool ignoreTimeScale = true)
     {
         if (progressBars.ContainsKey(sprite))
         {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using GameCore;
+using BralaRel;
 
 public class WorldInit : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BralaRel;
+using LevelMenu;
 using UnityEngine.SceneManagement;
 
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which number a CounterUpdater shows.
+/// </summary>
+public enum CounterType
+{
+    Score,
+    Crystals,
+    Xp
+}

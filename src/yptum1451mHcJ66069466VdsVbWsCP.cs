@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// The game's settings flags: cheat panel, ads and cross-promotion. All off by default.
+/// </summary>
+public static class yptum1451mHcJ66069466VdsVbWsCP
+{
+    public static bool cheats = false;
+
+    public static bool Ads = false;
+
+    public static bool Crosspromo = false;
+
+    public static string crosspromoJson = string.Empty;
+
+    public static Action<bool> OnResetCrosspromo;
+}

@@ -1,0 +1,179 @@
+// Replacement for the outside ad libraries (AdvertisingPack, AdsLoader, UnityMonetizationContent, AdRewardManager, IntervalAds, MopubController): plain stand-ins that write what they are asked to the console. No ad is ever shown or paid.
+using System;
+using System.Collections;
+using System.Linq;
+using AdSdk;
+using UnityEngine;
+
+namespace AdvertisingPack
+{
+    // Nothing shows ads here, so these events are never raised.
+#pragma warning disable CS0067
+    public static class Advertising
+    {
+        public static class Interstitial
+        {
+            public static event Action OnImpression;
+            public static event Action OnFinished;
+        }
+
+        public static class RewardedVideo
+        {
+            public static event Action OnImpression;
+            public static event Action OnClosed;
+            public static event Action OnSuccess;
+        }
+    }
+#pragma warning restore CS0067
+}
+
+/// <summary>
+/// Starts the ad SDKs (the ISdkAdapter components on its object and children) when it starts,
+/// waits while any is still WAITING, then tells its listeners whether ads are ready. A listener
+/// added after that is told at once.
+/// </summary>
+public class AdsLoader : MonoBehaviour
+{
+    private static Action<bool> onLoad;
+    private static bool loaded;
+    private static bool adsReady;
+
+    public static void AddOnLoadListener(Action<bool> listener)
+    {
+        if (loaded)
+        {
+            listener(adsReady);
+        }
+        else
+        {
+            onLoad += listener;
+        }
+    }
+
+    public static void RemoveOnLoadListener(Action<bool> listener)
+    {
+        onLoad -= listener;
+    }
+
+    private void Start()
+    {
+        if (!loaded)
+        {
+            StartCoroutine(Load());
+        }
+    }
+
+    private IEnumerator Load()
+    {
+        ISdkAdapter[] adapters = GetComponentsInChildren<ISdkAdapter>();
+        foreach (ISdkAdapter adapter in adapters)
+        {
+            adapter.Init(((Component)adapter).name);
+        }
+        while (adapters.Any(a => a.info.status == SDKStatus.WAITING))
+        {
+            yield return null;
+        }
+        foreach (ISdkAdapter adapter in adapters)
+        {
+            Debug.Log("[ads] SDK " + adapter.info.name + ": " + adapter.info.status + " (" + adapter.info.message + ")");
+        }
+        adsReady = adapters.Length > 0 && adapters.All(a => a.info.status != SDKStatus.FAILED);
+        loaded = true;
+        Debug.Log("[ads] loader done, ads ready: " + adsReady);
+        Action<bool> listeners = onLoad;
+        onLoad = null;
+        if (listeners != null)
+        {
+            listeners(adsReady);
+        }
+    }
+}
+
+/// <summary>
+/// Monetization content (placements and remote numbers). No service answers here: it loads
+/// nothing, tells its listeners so when it starts (a listener added later is told at once), and
+/// every number asked for is 0.
+/// </summary>
+public class UnityMonetizationContent : MonoBehaviour
+{
+    private static Action<bool> onLoad;
+    private static bool loaded;
+
+    public static void AddOnLoadListener(Action<bool> listener)
+    {
+        if (loaded)
+        {
+            listener(false);
+        }
+        else
+        {
+            onLoad += listener;
+        }
+    }
+
+    public static void RemoveOnLoadListener(Action<bool> listener)
+    {
+        onLoad -= listener;
+    }
+
+    /// <summary>A remote number by key (delays, reward amounts): none is held, so 0. The flag's meaning is not seen in src; it is ignored.</summary>
+    public static float GetDelay(string key, bool flag)
+    {
+        Debug.Log("[ads] monetization value " + key + ": none held, 0");
+        return 0f;
+    }
+
+    private void Start()
+    {
+        if (loaded)
+        {
+            return;
+        }
+        loaded = true;
+        Debug.Log("[ads] monetization content: no service, nothing loaded");
+        Action<bool> listeners = onLoad;
+        onLoad = null;
+        if (listeners != null)
+        {
+            listeners(false);
+        }
+    }
+}
+
+/// <summary>Which reward a finished rewarded ad would pay. No ad finishes here, so none is set (-1).</summary>
+public class AdRewardManager : MonoSingleton<AdRewardManager>
+{
+    public int currentRewardType = -1;
+    private bool inGameScene = true;
+
+    public void SetGameSceneFlag(bool value)
+    {
+        inGameScene = value;
+        Debug.Log("[ads] reward manager: game scene active " + value);
+    }
+}
+
+/// <summary>Interval ads: the instance present in the scene; holding only records until when.</summary>
+public class IntervalAds : MonoBehaviour
+{
+    public static IntervalAds Instance { get; private set; }
+    private float holdUntil;
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    public void HoldIntervalAdsForSeconds(float seconds)
+    {
+        holdUntil = Mathf.Max(holdUntil, Time.unscaledTime + seconds);
+        Debug.Log("[ads] interval ads held for " + seconds + " s");
+    }
+}
+
+public static class MopubController
+{
+    /// <summary>Whether ads can be shown. No ad service runs here, so false.</summary>
+    public static bool Ads = false;
+}
