@@ -28,8 +28,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>Adds a scene to the build list (its build index is its place); the builder makes its objects.</summary>
         public static void Register(string name, Action builder)
         {
-            registry.RemoveAll(p => p.Key == name);
-            registry.Add(new KeyValuePair<string, Action>(name, builder));
+            int index = registry.FindIndex(p => p.Key == name);
+            var entry = new KeyValuePair<string, Action>(name, builder);
+            if (index >= 0) registry[index] = entry;
+            else registry.Add(entry);
         }
 
         public static int sceneCountInBuildSettings { get { return registry.Count; } }
