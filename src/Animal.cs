@@ -305,7 +305,7 @@ public class Animal : MonoBehaviour
         }
 
         // Sheet name is the object name without the clone suffix plus "Abilities".
-        CloudAbilitiesData[] data = CloudSheets.ReadSheet<CloudAbilitiesData>(GameManager.balanceSheetId, name.Replace(" (Clone)", string.Empty) + "Abilities");
+        CloudAbilitiesData[] data = CloudSheets.ReadSheet<CloudAbilitiesData>(GameManager.balanceSheetId, name.Replace("(Clone)", string.Empty) + "Abilities");
         if (data != null)
         {
             foreach (CloudAbilitiesData cloudAbilityData in data)

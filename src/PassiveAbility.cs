@@ -31,6 +31,7 @@ public abstract class PassiveAbility : Ability
     protected override void OnActivate()
     {
         base.OnActivate();
+        if (type == 0) ApplyTargetRefresh();
         // Stop first so reactivating never leaves two loops running.
         StopMainCoroutine();
         switch (type)
@@ -51,6 +52,19 @@ public abstract class PassiveAbility : Ability
     {
         base.OnDeactivate();
         StopMainCoroutine();
+    }
+
+    /// <summary>
+    /// Hands on the class's [TargetRefresh] values: its preferred refresh (else the first one its
+    /// mask allows) and its refresh time, where the scene set none.
+    /// </summary>
+    private void ApplyTargetRefresh()
+    {
+        var target = (TargetRefreshAttribute)System.Attribute.GetCustomAttribute(GetType(), typeof(TargetRefreshAttribute));
+        if (target == null) return;
+        int mask = (int)target.refreshType;
+        type = target.preferredRefresh != 0 ? target.preferredRefresh : (RefreshType)(mask & -mask);
+        if (refreshTime == 0) refreshTime = target.refreshTime;
     }
 
     private void StopMainCoroutine()
