@@ -6,6 +6,7 @@ using UnityEngine;
 /// the move abilities read: x turns (positive to the right), z goes forward, y stays 0. The bot
 /// stops once within reachDistance of the target, or when another ability marks it reached.
 /// </summary>
+[TargetRefresh(refreshType = RefreshMask.Update)]
 public class PathFindAbility : PassiveAbility
 {
     [Header("Path Find")]
@@ -40,12 +41,6 @@ public class PathFindAbility : PassiveAbility
             }
             return target != null && (target.position - animal.animalTransform.position).XZ().magnitude <= reachDistance;
         }
-    }
-
-    public override void AbilityAwake()
-    {
-        type = RefreshType.Update;
-        base.AbilityAwake();
     }
 
     public void SetTarget(Object source, Transform target)
