@@ -24,6 +24,7 @@ public class Runner
         SceneManager.LoadScene(0);
         Engine.Frame();
         for (int i = 0; i < 60 && SceneManager.GetActiveScene().buildIndex == 0; i++) Engine.Frame();
+        Engine.Frame();
     }
 
     /// <summary>Runs one command; answers what changed on screen, or the text asked for.</summary>

@@ -40,6 +40,6 @@ public static partial class Scenes
         ads.AddComponent<AdSdk.UnsupportedSdkAdapter>();
         Build.Node("LoadingManager").AddComponent<LoadingManager>();
         var canvas = Build.Canvas("Canvas");
-        Build.Text("LoadingText", Build.Panel("Loading", canvas.transform).transform, "Loading...");
+        Build.Text("LoadingText", Build.Panel("Loading", canvas.transform).transform, "Loading").gameObject.AddComponent<LoadingText>();
     }
 }

@@ -29,10 +29,19 @@ public static class ScreenText
         if (player != null && player.gameObject.activeInHierarchy)
         {
             sb.Append("\nplayer: " + player.transform.position);
-            var stats = player.abilities.OfType<StatAbility>().Select(s => s.name + " " + Number(s.Value) + "/" + Number(s.maxValue));
-            sb.Append("\nstats: " + string.Join(", ", stats));
+            // Stats that never started (the menu's preview) have no value to show.
+            var stats = player.abilities.OfType<StatAbility>().Where(s => s.initialized).Select(s => s.name + " " + Number(s.Value) + "/" + Number(s.maxValue)).ToList();
+            if (stats.Count > 0) sb.Append("\nstats: " + string.Join(", ", stats));
             var active = player.abilities.Where(a => a != null && a.active && !(a is StatAbility)).Select(a => a.name);
             sb.Append("\nabilities: " + string.Join(", ", active));
+        }
+        // What GamePrefabs keeps spawned, per group: live items / spawn points.
+        var spawner = GamePrefabs.Instance;
+        if (spawner != null)
+        {
+            var groups = spawner.items.Where(i => i.container != null)
+                .Select(i => i.name + " " + i.container.Cast<Transform>().Count(c => c.gameObject.activeSelf) + "/" + i.points.Length);
+            sb.Append("\nspawned: " + string.Join(", ", groups));
         }
         return sb.ToString();
     }
@@ -53,7 +62,8 @@ public static class ScreenText
                     items.Add(s.name + "=" + Number(s.value));
                     break;
                 case Image img when img.enabled && img.type == Image.Type.Filled:
-                    items.Add(img.name + " " + Number(img.fillAmount * 100) + "%");
+                    var statBar = t.parent != null ? t.parent.GetComponent<StatBar>() : null;
+                    items.Add((statBar != null && statBar.bar == img ? statBar.name : img.name) + " " + Number(img.fillAmount * 100) + "%");
                     break;
                 case Image img when img.enabled && img.sprite != null && t.GetComponent<Button>() == null:
                     items.Add(img.name + "<" + img.sprite.name + ">");
