@@ -43,7 +43,6 @@ public class AgressiveAbility : PassiveAbility, IItemChecker
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         agressiveRadiusSquared = agressiveRadius * agressiveRadius;
         letItGoRadiusSquared = letItGoRadius * letItGoRadius;
         otherAnimals = new List<Animal>();
@@ -60,6 +59,7 @@ public class AgressiveAbility : PassiveAbility, IItemChecker
         targetForAttack = player;
 
         pathFinder.needToLookAtTarget = true;
+        base.AbilityStart();
     }
 
     /// <summary>

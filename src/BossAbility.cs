@@ -14,7 +14,6 @@ public class BossAbility : PassiveAbility
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         // A separate transform holds the start point so it can serve as a path target; it is
         // parented to the marks container.
         startPos = new GameObject("BossStartPos").transform;
@@ -22,6 +21,7 @@ public class BossAbility : PassiveAbility
         startPos.SetParent(GameManager.Instance.mapMarksContainer);
         agressiveAbility = GetAbility<AgressiveAbility>();
         pathFindAbility = GetAbility<PathFindAbility>();
+        base.AbilityStart();
     }
 
     public override void Act()

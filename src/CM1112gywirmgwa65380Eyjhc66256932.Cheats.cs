@@ -182,7 +182,7 @@ public class Cheats : MonoBehaviour
             if (log.Count - added < 0 || count >= log.Count)
                 break;
             count++;
-            Log current = log[log.Count - added];
+            Log current = log[log.Count - count];
             switch (current.type)
             {
                 case LogType.Error:

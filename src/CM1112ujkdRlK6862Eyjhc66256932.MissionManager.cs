@@ -84,6 +84,7 @@ public class MissionManager : MonoBehaviour
 
         currentMission = levels[missionIndex];
         currentMission.Initialize();
+        currentMission.Activate();
         PlayerPrefs.SetInt("currentLevel", missionIndex);
     }
 

@@ -9,11 +9,11 @@ public class CarAbility : PassiveAbility
     PathFindAbility pathFind;
     public override void AbilityStart()
     {
-        base.AbilityStart();
         pathFind = GetAbility<PathFindAbility>();
         // Limits pathfinding to graph mask 2.
         pathFind.graphMask = 2;
         this.animal.collisionCheckers.Add(this);
+        base.AbilityStart();
     }
     public override void Act()
     {

@@ -36,7 +36,7 @@ public class ChangeMoveTypeAbility : PassiveAbility
             ChangeMoveType(targetMove);
         }
 
-        if (prevTarget != pathFind.target)
+        if (pathFind != null && prevTarget != pathFind.target)
         {
             prevTarget = pathFind.target;
             if (prevTarget != null)

@@ -30,7 +30,6 @@ public class ChildAbility : PassiveAbility
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         // With a parent assigned, this child holds off the parent's ally and peaceful abilities
         // and makes the parent's path-finding follow it.
         if (parentFemale != null)
@@ -50,6 +49,7 @@ public class ChildAbility : PassiveAbility
             runTargetTransform = new GameObject("childRunTarget").transform;
             runTargetTransform.position = home.spawnObjectsTarget.position;
         }
+        base.AbilityStart();
     }
 
     protected override void OnActivate()

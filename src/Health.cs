@@ -42,6 +42,8 @@ public class Health : StatAbility
         {
             col.isTrigger = false;
         }
+        if (animal.cc != null)
+            animal.cc.enabled = true;
         Value = maxValue;
     }
 

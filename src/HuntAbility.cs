@@ -59,13 +59,13 @@ public class HuntAbility : ActiveAbility
     public override void AbilityStart()
     {
         base.AbilityStart();
-        // Starts inactive. Act clears this deactivator when a lunge begins, and the deactivator is
-        // added back when the lunge ends.
-        AddDeactivator(this);
         endurance = GetAbility<Endurance>();
         grabAbility = GetAbility<GrabAbility>();
         moveAbility = GetAbility<MoveAbility>();
         animalTransform = animal.transform;
+        // Starts inactive. Act clears this deactivator when a lunge begins, and the deactivator is
+        // added back when the lunge ends.
+        AddDeactivator(this);
     }
 
     protected override void OnActivate()

@@ -70,6 +70,8 @@ public class LongJumpAbility : PassiveAbility
 
     protected override void OnActivate()
     {
+        // jumpedTime anchors both the maxJumpTime cap and the collision-stay cooldown.
+        jumpedTime = Time.time;
         base.OnActivate();
         // All movement abilities are held off while airborne.
         foreach (var ability in moveAbilities)
@@ -85,8 +87,6 @@ public class LongJumpAbility : PassiveAbility
         {
             animal.collisionCheckers.Add(this);
         }
-        // jumpedTime anchors both the maxJumpTime cap and the collision-stay cooldown.
-        jumpedTime = Time.time;
     }
 
     protected override void OnDeactivate()

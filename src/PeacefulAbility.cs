@@ -21,9 +21,9 @@ public class PeacefulAbility : PassiveAbility
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         pathFinder = GetAbility<PathFindAbility>();
         health = GetAbility<Health>();
+        base.AbilityStart();
     }
 
     public override void Act()

@@ -13,9 +13,9 @@ public class RegenerationAbility : PassiveAbility
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         health = this.GetAbility<Health>();
         satiety = this.GetAbility<Satiety>();
+        base.AbilityStart();
     }
 
     public override void Act()

@@ -10,10 +10,10 @@ public class RotateCamAbility : PassiveAbility
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         moveAbility = GetAbility<MoveAbility>();
         if (!moveAbility)
             moveAbility = GetAbility<FlyAbility>();
+        base.AbilityStart();
     }
 
     public override void Act()

@@ -62,6 +62,8 @@ public class SleepAbility : ActiveAbility, IItemChecker
 
     public void ForcedSleep()
     {
+        // Not again while one is under way: its wake-up hands Sleepinness back (which ticks at once) before the refill.
+        if (activators.Contains(this)) return;
         AddActivator(this);
 
         // Stops any sleep already running so two coroutines never change timeScale and the
@@ -127,6 +129,8 @@ public class SleepAbility : ActiveAbility, IItemChecker
 
         if (animal.rb != null)
             animal.rb.constraints = constraints;
+        if (animal.cc != null)
+            animal.cc.enabled = true;
         
         foreach (var ability in disabledAbilities)
         {

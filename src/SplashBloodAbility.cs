@@ -13,7 +13,6 @@ public class SplashBloodAbility : Ability
         if (GamePrefabs.Prefabs.useBlood)
         {
             health = GetAbility<Health>();
-            health.Damaged += OnDamage;
         }
         else
         {

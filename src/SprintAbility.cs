@@ -23,9 +23,9 @@ public class SprintAbility : PassiveAbility
 
     public override void AbilityStart()
     {
-        base.AbilityStart();
         moveAbilities = GetAbilities<BaseMoveAbility>();
         endurance = GetAbility<Endurance>();
+        base.AbilityStart();
         // Sprint begins deactivated; Enable removes this deactivator.
         AddDeactivator(this);
     }

@@ -16,12 +16,13 @@ public static partial class Scenes
     {
         var canvas = Build.Canvas("Canvas");
         var root = canvas.transform;
+        // UIController wakes first: its Awake swaps in the layout's money counters before GameManager.Awake sets the money.
+        var ui = canvas.gameObject.AddComponent<UIController>();
         var gm = canvas.gameObject.AddComponent<GameManager>();
         gm.settings = LoadSettings();
         gm.music = new AudioClip[1];
         gm.panels = new List<GameManager.Panel>();
         gm.cameraMain = Camera.main;
-        var ui = canvas.gameObject.AddComponent<UIController>();
         var settings = canvas.gameObject.AddComponent<SettingsManager>();
 
         var game = StatePanel(gm, GameState.Game, root, 0);
@@ -41,6 +42,7 @@ public static partial class Scenes
         gm.noMoneyPanel = Build.Panel("NoMoney", shop.transform, false);
         Build.Text("Message", gm.noMoneyPanel.transform, "Not enough money");
         Build.Button("ButtonCloseNoMoney", gm.noMoneyPanel.transform, () => gm.noMoneyPanel.SetActive(false));
+        BuildShop(ui, shop.transform, false);
 
         var win = StatePanel(gm, GameState.Win, root, 1);
         gm.starsEnabled = Stars("StarsOn", win.transform, "StarOn");
@@ -52,11 +54,13 @@ public static partial class Scenes
 
         var lose = StatePanel(gm, GameState.Lose, root, 1);
         ui.losePanel = Records("Records", lose.transform, true);
+        ResurrectButton(gm, lose.transform);
         Build.Button("ButtonRestart", lose.transform, gm.ButtonRestart);
         Build.Button("ButtonMainMenu", lose.transform, gm.ButtonMainMenu);
 
         var map = StatePanel(gm, GameState.Map, root, 1);
         Build.Button("ButtonCloseMap", map.transform, () => gm.ButtonMap(false));
+        BuildMap(gm, ui, player, game.transform, map.transform);
 
         var tutorialPanel = StatePanel(gm, GameState.Tutorial, root, 0);
         var tutorial = tutorialPanel.AddComponent<Tutorial>();
@@ -71,6 +75,7 @@ public static partial class Scenes
 
         gm.loadingPanel = Build.Panel("Loading", root, false);
         Build.Text("LoadingText", gm.loadingPanel.transform, "Loading...");
+        BuildLayouts(ui, player, game.transform, pause.transform);
         Build.Serialized(canvas.gameObject);
     }
 
@@ -104,6 +109,7 @@ public static partial class Scenes
             var act = ability;
             ability.button = Build.Button("Button" + ability.name, controls.transform, () => act.Act());
         }
+        AbilityControls(player, controls.transform);
 
         ui.ingamePanel = Records("Records", game, false);
         ui.damageFader = Build.Image("DamageFader", game);

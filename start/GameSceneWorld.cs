@@ -32,6 +32,10 @@ public static partial class Scenes
                 items = new List<UnityEngine.Object> { Prefab("Meat", p => Food(p, 15f, 30f)), Prefab("Berries", p => Food(p, 5f, 15f)) }
             }
         };
+        // The book's "Food" sheet sets the food prefabs' values (GameManager.Init, before GamePrefabs spawns).
+        var cloud = Build.Node("CloudHelper").AddComponent<CloudHelper>();
+        cloud.loadFoodParameters = true;
+        cloud.foodPrefabs = new List<Food> { prefabs["Meat"].GetComponent<Food>(), prefabs["Berries"].GetComponent<Food>(), prefabs["FoodBag"].GetComponent<Food>() };
         Build.Serialized(world.gameObject);
         Build.Serialized(spawner);
     }
@@ -86,7 +90,7 @@ public static partial class Scenes
     {
         var so = ScriptableObject.CreateInstance<GamePrefabsSO>();
         so.name = "GamePrefabs";
-        so.allies = new Bot[0];
+        BotAssets(so);
         so.mapMark = Prefab("MapMark", p => Build.Add<MeshRenderer>("Icon", p.transform).sharedMaterial = Build.Material("MapMark"));
         so.childGrowUpParticles = Prefab("GrowUpParticles", p => { });
         so.makeChildParticles = Prefab("MakeChildParticles", p => { });

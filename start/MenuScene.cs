@@ -36,6 +36,7 @@ public static partial class Scenes
 
         Build.Button("btnStart", popupMain, mm.btnStart).onClick.AddListener(mm.LoadLevelButtons);
         Build.Button("ButtonNextPanel", popupMain, gm.ButtonNextPanel);
+        Build.Button("ButtonOpenShop", popupMain, gm.ButtonOpenShop);
         var options = Build.Button("btnOptions", popupMain, () => gm._FlurryEvent("Tap Settings MM"));
         Popup(options, popupMain, popupOptions);
         var sound = Build.Button("btnSoundOnOff", popupMain, mm.btnSoundOnOff);
@@ -102,6 +103,7 @@ public static partial class Scenes
         gm.settings = LoadSettings();
         gm.loadingPanel = mm.loadingPanel = loading;
         gm.noMoneyPanel = noMoney;
+        BuildShop(ui, shop, true);
         gm.panels = new List<GameManager.Panel>
         {
             new GameManager.Panel { name = "Menu", state = GameManager.GameState.Menu, gameObjects = new[] { top, main } },

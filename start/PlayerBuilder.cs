@@ -17,6 +17,8 @@ public static partial class Scenes
         var player = go.AddComponent<Player>();
         player.side = Animal.Side.Ally;
         player.size = 1.5f;
+        // The abilities' numbers come from the book's sheet "PlayerAbilities" (the object's name + "Abilities").
+        player.useCloudData = true;
         // Turning follows the stick one to one.
         SetField(player, "joystickXMoveCurve", new AnimationCurve(new Keyframe(-1f, -1f), new Keyframe(1f, 1f)));
 
@@ -40,9 +42,12 @@ public static partial class Scenes
 
         // What the mouth touches: food, water, home, animals in front.
         var triggerGo = Build.Node("Trigger", go.transform);
-        triggerGo.transform.localPosition = new Vector3(0f, 1f, 1f);
+        // Low enough for food on the ground and for the water under a floating (surfing) player.
+        triggerGo.transform.localPosition = new Vector3(0f, 0.3f, 1f);
         var trigger = triggerGo.AddComponent<PlayerTriggerCollider>();
         if (!inMenu) triggerGo.AddComponent<SphereCollider>().isTrigger = true;
+        // Rays (the hunt's look at its prey) pass through it.
+        triggerGo.layer = LayerMask.NameToLayer("Ignore Raycast");
 
         var health = Ability<Health>(go, "Health");
         health.baseStats = health.maxValue = 100f;
@@ -79,7 +84,9 @@ public static partial class Scenes
 
         var drink = Ability<DrinkAbility>(go, "Drink");
         drink.trigger = trigger;
-        drink.transform.localPosition = new Vector3(0f, 0.5f, 1f);
+        // Its ray looks down just ahead of the trigger: walking in, the ray is over the water before the trigger
+        // meets it (DrinkAbility checks the ray only when the trigger's contacts change).
+        drink.transform.localPosition = new Vector3(0f, 0.5f, 1.6f);
         drink.raycastLayerMask = 1 << LayerMask.NameToLayer("Water");
         drink.buttonSprite = Build.Sprite("Drink");
 
@@ -90,6 +97,9 @@ public static partial class Scenes
         var skin = Ability<CustomizeMaterialAbility>(go, "Skin");
         skin.selected = 0;
         skin.skins = new[] { Skin("SkinBrown"), Skin("SkinGrey"), Skin("SkinWhite") };
+        PlayerAbilities(go);
+        PlayerBotAbilities(go, trigger, inMenu);
+        ShopAbilities(go);
 
         Build.Serialized(go);
         return player;

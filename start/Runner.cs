@@ -1,4 +1,4 @@
-// The typed commands: tap, hold, release, axis, drag, wait, show, prefs, quit.
+// The typed commands: tap, hold, release, axis, drag, pinch, wait, show, prefs, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,6 +56,8 @@ public class Runner
             case "tap":
             {
                 var button = Find<Button>(arg, b => b.interactable && b.enabled);
+                // Copies made by the game share their name: such a button is reached by its label (a text on it).
+                if (button == null) button = Engine.Live<Button>().FirstOrDefault(b => b.interactable && b.enabled && b.GetComponentsInChildren<Text>().Any(t => t.text == arg));
                 if (button == null) return "no active button named '" + arg + "'";
                 UIInput.Click(button.gameObject);
                 break;
@@ -76,6 +78,7 @@ public class Runner
             case "drag":
             {
                 if (parts.Length != 3 || !TryNumber(parts[1], out float dx) || !TryNumber(parts[2], out float dy)) return "usage: drag DX DY";
+                if (MapOpen()) { Fingers(new Vector2(dx, dy)); break; }
                 var panel = UnityEngine.Object.FindObjectOfType<ControlsPanel>();
                 if (panel == null) return "no camera swipe area on screen";
                 var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
@@ -87,15 +90,36 @@ public class Runner
                 panel.PointerExit(data);
                 break;
             }
+            case "pinch":
+                if (!TryNumber(arg, out number) || !MapOpen()) return "usage: pinch DISTANCE (on the open map)";
+                Fingers(new Vector2(-number / 2f, 0f), new Vector2(number / 2f, 0f));
+                break;
             case "wait":
                 if (!TryNumber(arg, out number) || number < 0) return "usage: wait SECONDS";
                 Engine.Run(number);
                 return null;
             default:
-                return "unknown command '" + command + "' (tap, hold, release, axis, drag, wait, show, prefs, quit)";
+                return "unknown command '" + command + "' (tap, hold, release, axis, drag, pinch, wait, show, prefs, quit)";
         }
         Engine.Run(SettleTime);
         return null;
+    }
+
+    static bool MapOpen()
+    {
+        return MapController.Instance != null && MapController.Instance.isActiveAndEnabled;
+    }
+
+    /// <summary>Fingers on the screen for one frame, side by side, each moved by its delta (the map's pan and pinch).</summary>
+    static void Fingers(params Vector2[] deltas)
+    {
+        for (int i = 0; i < deltas.Length; i++)
+        {
+            var at = new Vector2(Screen.width / 2f + (i - (deltas.Length - 1) / 2f) * Screen.width, Screen.height / 2f);
+            Input.touches.Add(new Touch { fingerId = i, position = at + deltas[i], deltaPosition = deltas[i], phase = TouchPhase.Moved });
+        }
+        Engine.Frame();
+        Input.touches.Clear();
     }
 
     static bool TryNumber(string text, out float value)

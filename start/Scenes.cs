@@ -28,6 +28,7 @@ public static partial class Scenes
             settings.licensesText = root.GetProperty("licensesText").GetString();
             settings.inMenuMusic = Build.Clip(root.GetProperty("inMenuMusic").GetString());
             settings.inGameMusic = Build.Clip(root.GetProperty("inGameMusic").GetString());
+            LoadFlags(root);
         }
         return settings;
     }

@@ -28,13 +28,28 @@ public static class ScreenText
         var player = Player.Instance;
         if (player != null && player.gameObject.activeInHierarchy)
         {
-            sb.Append("\nplayer: " + player.transform.position);
+            sb.Append("\nplayer: " + player.transform.position + "  skin " + Skin(player.transform));
             // Stats that never started (the menu's preview) have no value to show.
             var stats = player.abilities.OfType<StatAbility>().Where(s => s.initialized).Select(s => s.name + " " + Number(s.Value) + "/" + Number(s.maxValue)).ToList();
             if (stats.Count > 0) sb.Append("\nstats: " + string.Join(", ", stats));
             var active = player.abilities.Where(a => a != null && a.active && !(a is StatAbility)).Select(a => a.name);
             sb.Append("\nabilities: " + string.Join(", ", active));
         }
+        // The camera, the doors (their leaf's angle) and the billboards (where they face).
+        var cam = Camera.main;
+        if (cam != null) sb.Append("\ncamera: " + cam.transform.position + " looking " + cam.transform.forward);
+        foreach (var door in Engine.Live<Door>()) sb.Append("\ndoor: " + door.name + " " + (int)System.Math.Round(door.doorTransform.localEulerAngles.y) % 360 + "°");
+        foreach (var sign in Engine.Live<Billboard>()) sb.Append("\nbillboard: " + sign.name + " facing " + sign.transform.forward);
+        // The open map: where its camera looks, its zoom, and the marks (by their sprite) under the legend's container.
+        var map = MapController.Instance;
+        if (map != null && map.isActiveAndEnabled)
+        {
+            var marks = MapLegendController.Instance.MapMarksContainer.Cast<Transform>().Select(m => m.GetComponent<SpriteRenderer>())
+                .Where(r => r != null && r.sprite != null).Select(r => r.sprite.name + " (" + Number(r.transform.position.x) + ", " + Number(r.transform.position.z) + ")");
+            var at = map.mapCamera.transform.position;
+            sb.Append("\nmap: camera (" + Number(at.x) + ", " + Number(at.z) + ") size " + Number(map.mapCamera.orthographicSize) + "  marks: " + string.Join(", ", marks));
+        }
+        sb.Append(Scenes.BotsText());
         // What GamePrefabs keeps spawned, per group: live items / spawn points.
         var spawner = GamePrefabs.Instance;
         if (spawner != null)
@@ -68,10 +83,24 @@ public static class ScreenText
                 case Image img when img.enabled && img.sprite != null && t.GetComponent<Button>() == null:
                     items.Add(img.name + "<" + img.sprite.name + ">");
                     break;
+                case Bar bar:
+                    items.Add(bar.name + " " + bar.Fill + "/" + bar.MaxValue);
+                    break;
+                case ShopItem item when item.mannequin != null:
+                    items.Add("preview<" + Skin(item.mannequin.transform) + ">");
+                    break;
             }
         }
         foreach (Transform child in t)
             if (child.gameObject.activeSelf) Collect(child, items);
+    }
+
+    /// <summary>The material on an animal's shown body, and its scale where an age changed it.</summary>
+    static string Skin(Transform animal)
+    {
+        var body = animal.GetComponentsInChildren<Renderer>(true).FirstOrDefault(r => r is SkinnedMeshRenderer && r.gameObject.activeSelf);
+        float scale = animal.localScale.x;
+        return (body != null && body.sharedMaterial != null ? body.sharedMaterial.name : "-") + (scale == 1f ? "" : " scale " + Number(scale));
     }
 
     static string Number(float value)

@@ -9,8 +9,16 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        /// <summary>Unscaled seconds that one frame lasts: frames are fixed so runs repeat.</summary>
-        public const float FrameTime = 1f / 30f;
+        /// <summary>
+        /// Unscaled seconds that one frame lasts: frames are fixed so runs repeat. 30 frames a second, or the
+        /// rate the GAME_FPS environment variable sets (a slower or faster device), read again on Reset.
+        /// </summary>
+        public static float FrameTime { get; private set; } = ReadFrameTime();
+
+        static float ReadFrameTime()
+        {
+            return float.TryParse(Environment.GetEnvironmentVariable("GAME_FPS"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float fps) && fps > 0 ? 1f / fps : 1f / 30f;
+        }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -353,7 +361,9 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             QuitRequested = false;
+            FrameTime = ReadFrameTime();
             Time.Reset();
+            Random.Reset();
             SceneManagement.SceneManager.ResetState();
         }
     }

@@ -386,12 +386,20 @@ namespace UnityEngine
             if (p != null) p.children.Add(this);
         }
 
+        // A prefab asset is in no scene: its own active flags decide what a search finds in it.
         internal IEnumerable<Transform> Walk(bool includeInactive)
         {
-            if (!includeInactive && !go.activeInHierarchy) yield break;
+            if (!includeInactive && !go.activeInHierarchy && !(root.gameObject.isAsset && !go.destroyed && ActiveSelves())) yield break;
             yield return this;
             foreach (var c in children.ToList())
                 foreach (var t in c.Walk(includeInactive)) yield return t;
+        }
+
+        bool ActiveSelves()
+        {
+            for (var t = this; t != null; t = t.parentTransform)
+                if (!t.go.activeSelfFlag) return false;
+            return true;
         }
 
         internal bool PathEndsWith(string path)

@@ -117,7 +117,8 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        /// <summary>As Unity has it on a non-handheld (a desktop player): always ReachableViaLocalAreaNetwork.</summary>
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         /// <summary>Where the game keeps its files: the GAME_DATA_PATH environment variable, or a folder of the user's.</summary>
         public static string persistentDataPath

@@ -46,6 +46,8 @@ public static class CloudSheets
             string id = doc.RootElement.GetProperty("id").GetString();
             string folder = Folder(id);
             Directory.CreateDirectory(folder);
+            // The files mirror the book: a sheet it no longer holds must not linger.
+            foreach (var old in Directory.GetFiles(folder, "*.json")) File.Delete(old);
             foreach (var sheet in doc.RootElement.GetProperty("sheets").EnumerateObject())
                 File.WriteAllText(Path.Combine(folder, sheet.Name + ".json"), sheet.Value.GetRawText());
             BalanceBookLoader.Instance.ReadBookFromFile(id, loaded => { });
@@ -62,7 +64,9 @@ public class BalanceBookLoader
     {
         var sheets = new Dictionary<string, JsonElement>();
         string folder = CloudSheets.Folder(id);
-        if (Directory.Exists(folder))
+        // A written book is found even when it holds no sheet: then every sheet is missing.
+        bool found = Directory.Exists(folder);
+        if (found)
         {
             foreach (var file in Directory.GetFiles(folder, "*.json"))
                 sheets[Path.GetFileNameWithoutExtension(file)] = JsonDocument.Parse(File.ReadAllText(file)).RootElement.Clone();
@@ -70,10 +74,10 @@ public class BalanceBookLoader
         else if (File.Exists(CloudSheets.ShippedPath))
         {
             var root = JsonDocument.Parse(File.ReadAllText(CloudSheets.ShippedPath)).RootElement;
-            if (root.GetProperty("id").GetString() == id)
+            found = root.GetProperty("id").GetString() == id;
+            if (found)
                 foreach (var sheet in root.GetProperty("sheets").EnumerateObject()) sheets[sheet.Name] = sheet.Value.Clone();
         }
-        bool found = sheets.Count > 0;
         if (found)
         {
             CloudSheets.bookId = id;

@@ -536,10 +536,12 @@ namespace UnityEngine
         }
     }
 
-    // Seeded with a fixed value, so runs are repeatable.
+    // Seeded with a fixed value, so runs are repeatable; Engine.Reset seeds it again.
     public static class Random
     {
-        static readonly System.Random generator = new System.Random(0);
+        static System.Random generator = new System.Random(0);
+
+        internal static void Reset() { generator = new System.Random(0); }
 
         // 0..1, both ends included.
         public static float value

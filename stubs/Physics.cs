@@ -191,12 +191,24 @@ namespace UnityEngine
             public bool HasBody { get { return body != null || collider is CharacterController; } }
         }
 
+        // The live colliders, looked up once per fixed step and per frame (a scene walk is costly and
+        // every CharacterController.Move gathers); those disabled, hidden or destroyed since are skipped.
+        static List<Collider> liveColliders;
+        static int liveFrame = -1;
+        static float liveFixedTime = -1f;
+
         internal static List<Entry> Gather()
         {
-            var list = new List<Entry>();
-            foreach (var c in Engine.Live<Collider>())
+            if (liveColliders == null || liveFrame != Time.frameCount || liveFixedTime != Time.fixedTime)
             {
-                if (!c.enabled) continue;
+                liveColliders = Engine.Live<Collider>().ToList();
+                liveFrame = Time.frameCount;
+                liveFixedTime = Time.fixedTime;
+            }
+            var list = new List<Entry>();
+            foreach (var c in liveColliders)
+            {
+                if (!c.enabled || c.destroyed || !c.gameObject.activeInHierarchy) continue;
                 var e = new Entry { collider = c, body = c.attachedBody };
                 c.GetBox(out e.min, out e.max);
                 list.Add(e);

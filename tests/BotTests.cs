@@ -1,0 +1,249 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The game scene with its bots, and placing the player by one (a walk the commands would take longer over).</summary>
+public static class Wild
+{
+    public static Runner Start()
+    {
+        var runner = TestGame.Start();
+        PlayerPrefs.SetInt("tutorialShown", 1);
+        SceneManager.LoadScene("game");
+        Engine.Run(0.2f);
+        return runner;
+    }
+
+    public static Bot Bot(string kind)
+    {
+        return Object.FindObjectsOfType<Bot>().First(b => b.name == kind + "(Clone)");
+    }
+
+    /// <summary>The player stands in the bot's way (to where it walks), facing it, so that the bot comes into its mouth's trigger.</summary>
+    public static void Face(Bot bot, float distance = 1.1f)
+    {
+        var player = Player.Instance.transform;
+        var target = bot.GetAbility<PathFindAbility>().target;
+        var way = target != null ? (target.position - bot.transform.position).normalized : Vector3.zero;
+        if (way == Vector3.zero) way = bot.transform.forward;
+        player.position = bot.transform.position + way * distance;
+        player.rotation = Quaternion.LookRotation(-way, Vector3.up);
+        Engine.Run(0.1f);
+    }
+
+    public static string Line(Runner runner, string start)
+    {
+        return runner.Show().Split('\n').FirstOrDefault(l => l.StartsWith(start)) ?? "";
+    }
+
+    public static float Health(Animal animal)
+    {
+        return animal.GetAbility<global::Health>().Value;
+    }
+}
+
+public class BotTests
+{
+    // J26: every kind spawns in its area with its map mark; a hurt deer runs, a hit boar turns angry, the wolf
+    // chases the player, the boss goes back to its lair, the car runs into the player and breaks, far bots go.
+    [Fact]
+    public void BotsSpawnChaseFleeReturnDriveAndGo()
+    {
+        var runner = Wild.Start();
+        string bots = Wild.Line(runner, "bots:");
+        foreach (var kind in new[] { "Deer Enemie 30/30", "Boar Neutral 50/50", "Wolf Enemie 40/40", "Female Ally 60/60", "Boss Enemie 200/200", "Car Neutral 100/100" })
+            Assert.Contains(kind, bots);
+        Assert.Equal(bots.Split(';').Length, bots.Split(" mark").Length - 1);
+
+        var deer = Wild.Bot("Deer");
+        Wild.Face(deer);
+        runner.Execute("tap ButtonAttack");
+        runner.Execute("wait 3");
+        Assert.Equal(20f, Wild.Health(deer));
+        Assert.True(Vector3.Distance(deer.transform.position, Player.Instance.transform.position) > 3f);
+
+        var boar = Wild.Bot("Boar");
+        Wild.Face(boar);
+        runner.Execute("tap ButtonAttack");
+        runner.Execute("wait 2");
+        Assert.Contains(" angry mark", Wild.Line(runner, "bots:").Split(';').First(b => b.Contains("Boar Neutral 40/50")));
+
+        var wolf = Wild.Bot("Wolf");
+        Player.Instance.transform.position = wolf.transform.position + new Vector3(8f, 0f, 0f);
+        runner.Execute("wait 6");
+        Assert.True(Vector3.Distance(wolf.transform.position, Player.Instance.transform.position) < 4f);
+        Assert.Contains("Wolf Enemie 40/40 (", Wild.Line(runner, "bots:"));
+        Assert.Contains(" angry", Wild.Line(runner, "bots:").Split(';').First(b => b.Contains("Wolf")));
+        Assert.True(Wild.Health(Player.Instance) < 100f);
+
+        var boss = Wild.Bot("Boss");
+        boss.transform.position = new Vector3(0f, 0f, 30f);
+        runner.Execute("wait 6");
+        Assert.True(boss.transform.position.z > 40f);
+
+        // In the way of the car once it drives (it waits at each point it reaches).
+        var car = Wild.Bot("Car");
+        for (int i = 0; i < 10 && car.rb.velocity.magnitude < 5f; i++) runner.Execute("wait 0.5");
+        float health = Wild.Health(Player.Instance);
+        Player.Instance.transform.position = car.transform.position + car.rb.velocity.normalized * 5f;
+        runner.Execute("wait 3");
+        Assert.InRange(Wild.Health(Player.Instance), health - 50f, health - 45f);
+        Assert.Contains("Car Neutral 0/100", Wild.Line(runner, "bots:"));
+
+        // Out of reach: the wild ones are removed, the boss only hidden.
+        Player.Instance.transform.position = new Vector3(95f, 0f, -95f);
+        runner.Execute("wait 2");
+        Assert.DoesNotContain("Deer", Wild.Line(runner, "bots:"));
+        Assert.True(deer == null && boss != null && !boss.gameObject.activeSelf);
+    }
+
+    // J22: fly up and land near the ground (the land button shows only there), surf the lake and dive (the dive
+    // button shows only in water), swim out back to walking, crawl and walk again.
+    [Fact]
+    public void FlySwimCrawlAndWalk()
+    {
+        var runner = Wild.Start();
+        var player = Player.Instance.transform;
+        Assert.Equal("no active button named 'ButtonDive'", runner.Execute("tap ButtonDive"));
+        Assert.Contains("move: Fly", runner.Execute("tap ButtonFly"));
+        runner.Execute("axis Vertical 1");
+        runner.Execute("wait 2");
+        Assert.True(player.position.y > 10f);
+        Assert.Equal("no active button named 'ButtonLand'", runner.Execute("tap ButtonLand"));
+        runner.Execute("axis Vertical -1");
+        runner.Execute("wait 3");
+        runner.Execute("axis Vertical 0");
+        Assert.Contains("move: Move", runner.Execute("tap ButtonLand"));
+        runner.Execute("wait 1");
+        Assert.True(player.position.y < 0.01f);
+
+        player.position = new Vector3(-12f, 0f, -14f);
+        runner.Execute("wait 1");
+        Assert.InRange(player.position.y, 0.05f, 0.35f);
+        Assert.Contains("move: Swim", runner.Execute("tap ButtonDive"));
+        player.position = new Vector3(-12f, 0.5f, -20f);
+        runner.Execute("wait 1");
+        Assert.Contains("move: Move", Wild.Line(runner, "move:"));
+
+        Assert.Contains("move: WallMove", runner.Execute("tap ButtonCrawl"));
+        Assert.Contains("move: Move", runner.Execute("tap ButtonWalk"));
+    }
+
+    // J23: no one to recruit out of reach; a female of the player's side joins (the prefs keep the pack), a second
+    // is refused while the pack is full, the ally follows and fights an angry wolf, and it is back after a reload.
+    [Fact]
+    public void PackRecruitsFollowsDefendsAndComesBack()
+    {
+        var runner = Wild.Start();
+        Assert.Equal("no active button named 'ButtonGetAllies'", runner.Execute("tap ButtonGetAllies"));
+        var females = System.Array.FindAll(Object.FindObjectsOfType<Bot>(), b => b.name == "Female(Clone)");
+        Wild.Face(females[0]);
+        Assert.Contains("allies: 1", runner.Execute("tap ButtonGetAllies"));
+        Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
+        Assert.Equal("Female", PlayerPrefs.GetString("ally_0_name"));
+        Wild.Face(females[1]);
+        runner.Execute("tap ButtonGetAllies");
+        Assert.Equal(1, Wild.Line(runner, "bots:").Split(" ally").Length - 1);
+
+        var player = Player.Instance.transform;
+        player.position += new Vector3(12f, 0f, 0f);
+        runner.Execute("wait 6");
+        Assert.True(Vector3.Distance(females[0].transform.position, player.position) < 3f);
+
+        var wolf = Wild.Bot("Wolf");
+        player.position = wolf.transform.position + new Vector3(6f, 0f, 0f);
+        females[0].transform.position = player.position + new Vector3(1.5f, 0f, 0f);
+        runner.Execute("wait 8");
+        Assert.True(Wild.Health(wolf) < 40f);
+
+        SceneManager.LoadScene("game");
+        runner.Execute("wait 0.5");
+        Assert.Contains("allies: 1", runner.Show());
+        Assert.Contains("Female Ally 60/60 (", Wild.Line(runner, "bots:").Split(';')[0]);
+        Assert.EndsWith(" ally mark", Wild.Line(runner, "bots:").Split(';')[0]);
+    }
+
+    // J23 variants: in the AngryAnimal game the full allies bar hatches an ally where the player stands (the records
+    // count it); while the player is a child (the ages variant) a ghost ally follows it, gone once it grows.
+    [Fact]
+    public void AlliesHatchFromTheBarAndAGhostFollowsTheChild()
+    {
+        var runner = Wild.Start();
+        BralaRel.GameManager.Instance.settings.isAngryAnimal = true;
+        Assert.Equal("no active button named 'ButtonSpawnAllies'", runner.Execute("tap ButtonSpawnAllies"));
+        runner.Execute("wait 20");
+        Assert.Contains("AlliesBar 100/100", runner.Execute("wait 0.1") + Wild.Line(runner, "stats:"));
+        runner.Execute("tap ButtonSpawnAllies");
+        runner.Execute("wait 4");
+        Assert.Contains("Female Ally 60/60 (0, 0, 0) ally", Wild.Line(runner, "bots:"));
+        Assert.Equal(1, RecordsCounter.Instance.allies);
+
+        Scenes.Ages = true;
+        try
+        {
+            SceneManager.LoadScene("game");
+            runner.Execute("wait 0.5");
+            Assert.Contains(" ally GhostAge mark", Wild.Line(runner, "bots:"));
+            Player.Instance.GetAbility<AgeAbility>().Grow();
+            runner.Execute("wait 0.5");
+            Assert.DoesNotContain("GhostAge", Wild.Line(runner, "bots:"));
+        }
+        finally
+        {
+            Scenes.Ages = false;
+        }
+    }
+
+    // J24: with no mate there is no child at home; with a female in the pack, at home the pair lays an egg that
+    // hatches a cub (the female is gone), the cub keeps near home, three feeds of carried food grow it (saved),
+    // and the grown child is back after a reload.
+    [Fact]
+    public void EggHatchesACubThatIsFedGrownAndRestored()
+    {
+        var runner = Wild.Start();
+        var home = Object.FindObjectOfType<Home>().transform;
+        var player = Player.Instance.transform;
+        System.Action atHome = () =>
+        {
+            player.position = home.position + new Vector3(0f, 0f, -2.5f);
+            player.rotation = Quaternion.identity;
+            runner.Execute("wait 0.2");
+        };
+        atHome();
+        Assert.Equal("no active button named 'ButtonMakeChild'", runner.Execute("tap ButtonMakeChild"));
+        Wild.Face(Wild.Bot("Female"));
+        runner.Execute("tap ButtonGetAllies");
+        atHome();
+        runner.Execute("tap ButtonMakeChild");
+        runner.Execute("wait 7");
+        Assert.Contains("eggs 1", Wild.Line(runner, "props:"));
+        runner.Execute("wait 12");
+        Assert.Contains("allies: 0  children: 1  grown: 0", runner.Show());
+        var cub = Wild.Bot("Cub");
+        Assert.Contains(" child CubAge", Wild.Line(runner, "bots:"));
+        Assert.True(Vector3.Distance(cub.transform.position, home.position) < 2f);
+
+        for (int i = 0; i < 3; i++)
+        {
+            var food = System.Array.Find(Object.FindObjectsOfType<Food>(), f => f.GetComponent<Animal>() == null && f.name != "FoodBag(Clone)");
+            player.position = food.transform.position - new Vector3(0f, 0f, 1.1f);
+            player.rotation = Quaternion.identity;
+            runner.Execute("wait 0.2");
+            runner.Execute("tap ButtonGrab");
+            runner.Execute("wait 3.5");
+            Wild.Face(cub);
+            runner.Execute("tap ButtonFeedChild");
+        }
+        Assert.Contains("children: 0  grown: 1", runner.Show());
+        Assert.Contains("Cub Ally 60/60", Wild.Line(runner, "bots:"));
+        Assert.Contains(" GrownAge", Wild.Line(runner, "bots:"));
+        Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+
+        SceneManager.LoadScene("game");
+        runner.Execute("wait 0.5");
+        Assert.Contains("grown: 1", runner.Show());
+        Assert.StartsWith("bots: Cub Ally 60/60", Wild.Line(runner, "bots:"));
+        Assert.Contains(" GrownAge", Wild.Line(runner, "bots:").Split(';')[0]);
+    }
+}
