@@ -1,11 +1,10 @@
 // Scene 2, game: the other animals and what the fights need. Bot prefabs of each kind (Deer peaceful,
-// Wolf aggressive, Boar neutral, Boss, Car on its waypoints), BotManager with its areas of spawn points,
-// the props (a Breakeable crate, a wall), the player's fight, carry and move-type abilities, and the
-// `show` lines for them. The pack and the family are in GameSceneFamily.cs.
+// Rabbit small prey, Wolf aggressive, Boar neutral, Boss, Car on its waypoints), BotManager with its areas
+// of spawn points, the props (a Breakeable crate, a wall), the player's fight, carry and move-type
+// abilities, and the `show` lines for them. The pack and the family (Female, Cub) are in GameSceneFamily.cs.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using BralaRel;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,13 +12,15 @@ public static partial class Scenes
 {
     /// <summary>
     /// Areas sit apart from the start so that nothing bites a player who stays there: the meadow (deer), the
-    /// burrow (rabbits) and the thicket (boars) west, the forest (wolves) north-east, the den (females) south-east, the boss's lair north,
-    /// the road far south-east. Each area spawns its bots on points between its two distances from the player.
+    /// burrow (rabbits) and the thicket (boars) west, the forest (wolves) north-east, the den (females)
+    /// south-east, the boss's lair north, the road far south-east. Each area spawns its bots on points
+    /// between 10 m and its far distance from the player; past that distance they go.
     /// </summary>
     static void BuildBots(Player player)
     {
         var go = Build.Node("BotManager");
         var manager = go.AddComponent<BotManager>();
+        // Read at Awake (nothing uses the points yet).
         manager.allysPointsContainer = Points("AllyPoints", go.transform, new Vector3(0f, 0f, 6f), 2f, 3);
         manager.botAreas = new List<BotManager.BotArea>
         {
@@ -111,12 +112,7 @@ public static partial class Scenes
         trigger.transform.localPosition = new Vector3(0f, 1f, 1f);
         trigger.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
         trigger.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-        if (mark)
-        {
-            bot.mapMark = Build.Node("MapMark", go.transform);
-            bot.mapMark.transform.localPosition = new Vector3(0f, 30f, 0f);
-            bot.mapMark.AddComponent<MeshRenderer>().sharedMaterial = Build.Material("MapMark");
-        }
+        if (mark) MapMark(bot);
         var hp = Ability<Health>(go, "Health");
         hp.baseStats = hp.maxValue = health;
         var move = Ability<MoveAbility>(go, "Move");
@@ -125,6 +121,17 @@ public static partial class Scenes
         Ability<PathFindAbility>(go, "PathFind");
         Ability<SplashBloodAbility>(go, "Blood");
         return bot;
+    }
+
+    /// <summary>
+    /// The mark the map camera sees high above the bot (Animal keeps it over the bot). Allies and the boss
+    /// get theirs from Bot.CreateMark instead.
+    /// </summary>
+    static void MapMark(Bot bot)
+    {
+        bot.mapMark = Build.Node("MapMark", bot.transform);
+        bot.mapMark.transform.localPosition = new Vector3(0f, 30f, 0f);
+        bot.mapMark.AddComponent<MeshRenderer>().sharedMaterial = Build.Material("MapMark");
     }
 
     static AttackAbility BotAttack(GameObject go, float damage)
@@ -208,9 +215,7 @@ public static partial class Scenes
         var model = Build.Node("Model", go.transform);
         model.AddComponent<Animator>();
         model.AddComponent<MeshRenderer>().sharedMaterial = Build.Material("Car");
-        bot.mapMark = Build.Node("MapMark", go.transform);
-        bot.mapMark.transform.localPosition = new Vector3(0f, 30f, 0f);
-        bot.mapMark.AddComponent<MeshRenderer>().sharedMaterial = Build.Material("MapMark");
+        MapMark(bot);
         var hp = Ability<Health>(go, "Health");
         hp.baseStats = hp.maxValue = 100f;
         var move = Ability<MoveAbility>(go, "Move");
@@ -224,7 +229,7 @@ public static partial class Scenes
 
     /// <summary>
     /// Added to the player (BuildPlayer) before the HUD makes a button per active ability; Around is a trigger
-    /// all round the player for the super attack. WallMoveAbility sizes its casts from the player's capsule.
+    /// all round the player for the super attack.
     /// </summary>
     static void PlayerBotAbilities(GameObject go, PlayerTriggerCollider trigger, bool inMenu)
     {
@@ -236,6 +241,16 @@ public static partial class Scenes
             var sphere = around.gameObject.AddComponent<SphereCollider>();
             sphere.isTrigger = true;
             sphere.radius = 3f;
+            // WallMoveAbility casts from the front of a capsule lying along the body; the stand-in's capsules
+            // stand upright, so a round one (its front is its centre) low in the body keeps its casts right.
+            // A trigger: the controller is the body that others meet.
+            if (go.GetComponent<CapsuleCollider>() == null)
+            {
+                var capsule = go.AddComponent<CapsuleCollider>();
+                capsule.center = new Vector3(0f, 0.5f, 0f);
+                capsule.height = 1f;
+                capsule.isTrigger = true;
+            }
         }
 
         var super = Ability<SuperAttackAbility>(go, "SuperAttack");
@@ -318,8 +333,8 @@ public static partial class Scenes
     // ---- show ----
 
     /// <summary>
-    /// `show` lines: the player's move type, what it carries, its pack and family; each live bot (name, side, health, position,
-    /// what it is doing, its map mark); the props (crate, blood splashes, eggs).
+    /// `show` lines: the player's move type, what it carries, its pack and family; each live bot (name, side,
+    /// health, position, what it is doing, its age, its map mark); the props (crate, blood splashes, eggs).
     /// </summary>
     public static string BotsText()
     {

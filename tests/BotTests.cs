@@ -99,7 +99,7 @@ public class BotTests
     }
 
     // J22: fly up and land near the ground (the land button shows only there), surf the lake and dive (the dive
-    // button shows only in water), swim out back to walking, crawl and walk again.
+    // button shows only in water), swim out back to walking, crawl up the wall, fall off and walk again.
     [Fact]
     public void FlySwimCrawlAndWalk()
     {
@@ -126,7 +126,17 @@ public class BotTests
         runner.Execute("wait 1");
         Assert.Contains("move: Move", Wild.Line(runner, "move:"));
 
+        // Up the wall: the fall-off button shows on steep ground and levels the body again.
+        player.position = new Vector3(0f, 0f, -12.3f);
+        player.rotation = Quaternion.LookRotation(new Vector3(0f, 0f, -1f), Vector3.up);
+        Assert.Equal("no active button named 'ButtonFallOff'", runner.Execute("tap ButtonFallOff"));
         Assert.Contains("move: WallMove", runner.Execute("tap ButtonCrawl"));
+        runner.Execute("axis Vertical 1");
+        runner.Execute("wait 2");
+        runner.Execute("axis Vertical 0");
+        Assert.True(player.position.y > 2f && player.eulerAngles.x > 260f);
+        runner.Execute("tap ButtonFallOff");
+        Assert.True(player.eulerAngles.x < 1f);
         Assert.Contains("move: Move", runner.Execute("tap ButtonWalk"));
     }
 
