@@ -6,14 +6,7 @@ using Xunit;
 /// <summary>The game scene with its bots, and placing the player by one (a walk the commands would take longer over).</summary>
 public static class Wild
 {
-    public static Runner Start()
-    {
-        var runner = TestGame.Start();
-        PlayerPrefs.SetInt("tutorialShown", 1);
-        SceneManager.LoadScene("game");
-        Engine.Run(0.2f);
-        return runner;
-    }
+    public static Runner Start() { return TestGame.InGame(); }
 
     public static Bot Bot(string kind)
     {

@@ -13,16 +13,7 @@ using Object = UnityEngine.Object;
 public class ExtrasTests
 {
     /// <summary>The game scene on level 1, tutorial seen.</summary>
-    static Runner StartGame()
-    {
-        var runner = TestGame.Start();
-        PlayerPrefs.SetInt("tutorialShown", 1);
-        PlayerPrefs.SetInt("MissionsMode", 1);
-        PlayerPrefs.SetInt("currentLevel", 1);
-        SceneManager.LoadScene("game");
-        Engine.Run(0.2f);
-        return runner;
-    }
+    static Runner StartGame() { return TestGame.InGame("MissionsMode", 1, "currentLevel", 1); }
 
     static void Taps(Runner runner, params string[] sides)
     {

@@ -5,17 +5,7 @@ using Xunit;
 
 public class MapTests
 {
-    static Runner StartGame()
-    {
-        var runner = TestGame.Start();
-        PlayerPrefs.SetInt("tutorialShown", 1);
-        PlayerPrefs.SetInt("MissionsMode", 1);
-        PlayerPrefs.SetInt("currentLevel", 1);
-        PlayerPrefs.SetInt("scores", 500);
-        SceneManager.LoadScene("game");
-        Engine.Run(0.2f);
-        return runner;
-    }
+    static Runner StartGame() { return TestGame.InGame("MissionsMode", 1, "currentLevel", 1, "scores", 500); }
 
     // J10: the map freezes the game and shows the marks; a second open is not on screen; pinch zooms and
     // drag pans the map camera, which stays within the ground's corners; closing resumes.

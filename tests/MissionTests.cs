@@ -17,17 +17,7 @@ public class MissionTests
     }
 
     /// <summary>The game scene on a level, with the prefs the menu would have set, past the tutorial.</summary>
-    static Runner StartLevel(int level)
-    {
-        var runner = TestGame.Start();
-        PlayerPrefs.SetInt("tutorialShown", 1);
-        PlayerPrefs.SetInt("MissionsMode", 1);
-        PlayerPrefs.SetInt("currentLevel", level);
-        PlayerPrefs.SetInt("levelCurrent", level);
-        SceneManager.LoadScene("game");
-        Engine.Run(0.2f);
-        return runner;
-    }
+    static Runner StartLevel(int level) { return TestGame.InGame("MissionsMode", 1, "currentLevel", level, "levelCurrent", level); }
 
     static Transform Mouth { get { return Player.Instance.GetComponentInChildren<PlayerTriggerCollider>().transform; } }
 

@@ -8,14 +8,7 @@ using Xunit;
 public class ShopTests
 {
     /// <summary>The game scene past the tutorial, loaded the way the menu loads it.</summary>
-    static Runner StartGame()
-    {
-        var runner = TestGame.Start();
-        PlayerPrefs.SetInt("tutorialShown", 1);
-        SceneManager.LoadScene("game");
-        Engine.Run(0.2f);
-        return runner;
-    }
+    static Runner StartGame() { return TestGame.InGame(); }
 
     static int Pref(string key) { return PlayerPrefs.GetInt(key); }
 

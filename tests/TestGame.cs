@@ -15,4 +15,15 @@ public static class TestGame
         runner.Start();
         return runner;
     }
+
+    /// <summary>A new start straight into the game scene, tutorial seen, with the prefs given (key, value, ...).</summary>
+    public static Runner InGame(params object[] prefs)
+    {
+        var runner = Start();
+        PlayerPrefs.SetInt("tutorialShown", 1);
+        for (int i = 0; i < prefs.Length; i += 2) PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("game");
+        Engine.Run(0.2f);
+        return runner;
+    }
 }
