@@ -96,49 +96,4 @@ public static class Build
     {
         return new Material((Shader)null) { name = name };
     }
-
-    /// <summary>
-    /// What a Unity scene or prefab load gives the game's scripts: serialized arrays, lists, strings and
-    /// [Serializable] class fields left null by the builder become empty, on every object of the tree.
-    /// </summary>
-    public static void Serialized(GameObject root)
-    {
-        foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true)) Fill(c, 0);
-    }
-
-    public static void Serialized(ScriptableObject asset)
-    {
-        Fill(asset, 0);
-    }
-
-    static void Fill(object target, int depth)
-    {
-        if (target.GetType().Assembly != typeof(Build).Assembly || depth > 6 || (depth > 0 && target is UnityEngine.Object)) return;
-        for (var t = target.GetType(); t != null && t.Assembly == typeof(Build).Assembly; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
-                object value = f.GetValue(target);
-                if (value == null)
-                {
-                    value = Empty(f.FieldType);
-                    if (value == null) continue;
-                    f.SetValue(target, value);
-                }
-                if (value is System.Collections.IList list && !(value is Array a && a.GetType().GetElementType().IsValueType))
-                    foreach (var item in list) { if (item != null) Fill(item, depth + 1); }
-                else Fill(value, depth + 1);
-            }
-    }
-
-    static object Empty(Type type)
-    {
-        if (type == typeof(string)) return "";
-        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            return type.GetGenericArguments()[0].IsInterface ? null : Activator.CreateInstance(type);
-        bool ours = type.Assembly == typeof(Build).Assembly || type.Assembly == typeof(UnityEngine.Object).Assembly;
-        if (!ours || !type.IsClass || !type.IsSerializable || type.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
-        return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
-    }
 }

@@ -34,7 +34,6 @@ public static partial class Scenes
         };
         // The boss is hidden, not removed, when far.
         manager.botAreas[5].destroyBotsOnDistance = false;
-        Build.Serialized(go);
 
         var crate = Build.Node("Crate");
         crate.transform.position = new Vector3(0f, 0f, -5f);

@@ -60,7 +60,6 @@ public static partial class Scenes
         var rotate = Ability<RotateCamAbility>(player.gameObject, "RotateCam");
         rotate.camRigX = player.transform.Find("CameraRig/CamRigX");
         rotate.camRigY = rotate.camRigX.Find("CamRigY");
-        Build.Serialized(rotate.gameObject);
 
         var follow = Camera.main.GetComponent<SmoothFollow>();
         follow.wallClipMask = 1 << LayerMask.NameToLayer("Ground");
@@ -144,7 +143,5 @@ public static partial class Scenes
         ads.AddComponent<AdsControl>();
         ads.AddComponent<JoystickAds>().buttons = game.GetComponentsInChildren<ControlsButton>(true);
         ads.AddComponent<AdsActivator>().ads = new[] { promo, video.gameObject };
-        Build.Serialized(ads);
-        Build.Serialized(promo);
     }
 }

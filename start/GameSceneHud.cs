@@ -76,7 +76,6 @@ public static partial class Scenes
         gm.loadingPanel = Build.Panel("Loading", root, false);
         Build.Text("LoadingText", gm.loadingPanel.transform, "Loading...");
         BuildLayouts(ui, player, game.transform, pause.transform);
-        Build.Serialized(canvas.gameObject);
     }
 
     /// <summary>

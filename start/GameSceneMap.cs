@@ -3,9 +3,7 @@
 // MapController centres, zooms and pans within the ground's corners, a legend per layout (MapLegendController)
 // and the marks it places for the player, homes, allies and the boss.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using BralaRel;
@@ -17,9 +15,7 @@ public static partial class Scenes
 
     static InterfaceTypes ReadLayout()
     {
-        string path = Path.Combine(System.AppContext.BaseDirectory, "start", "settings.json");
-        using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
-            return doc.RootElement.TryGetProperty("interfaceType", out var type) ? System.Enum.Parse<InterfaceTypes>(type.GetString()) : InterfaceTypes.Classic;
+        return SettingsFile().TryGetProperty("interfaceType", out var type) ? System.Enum.Parse<InterfaceTypes>(type.GetString()) : InterfaceTypes.Classic;
     }
 
     /// <summary>InterfaceChanger wakes before the canvas and the legend, which ask it for the layout; BuildLayouts fills it.</summary>
@@ -92,7 +88,6 @@ public static partial class Scenes
             Legend(InterfaceTypes.Alternative, mapPanel, "Pin", "Player", "Den", "Pack", "Boss")
         };
         player.mapMark = Build.Node("MapMark", player.transform);
-        Build.Serialized(world);
     }
 
     /// <summary>A legend panel: a row template (icon and text) that the legend copies per mark type, and the marks' look.</summary>

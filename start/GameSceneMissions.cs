@@ -24,10 +24,9 @@ public static partial class Scenes
         var last = Mission(manager, "Mission6", 400, Task("Defeat Boss", TaskType.KillBoss, 1));
         last.canWin = false;
         last.launchNext = true;
-        Build.Serialized(manager);
 
         // Its rewards come from the balance book's GameRewards sheet; it needs the player at Start.
-        Build.Serialized(Build.Add<GameRewardsController>("GameRewardsController").gameObject);
+        Build.Add<GameRewardsController>("GameRewardsController");
         Build.Add<RecordsCounter>("RecordsCounter");
     }
 

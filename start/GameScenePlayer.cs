@@ -27,7 +27,6 @@ public static partial class Scenes
         follow.wallClipStartPos = rig.transform;
         follow.positionDamping = 5f;
         follow.rotationDamping = 5f;
-        Build.Serialized(camera);
         return player;
     }
 }

@@ -36,8 +36,6 @@ public static partial class Scenes
         var cloud = Build.Node("CloudHelper").AddComponent<CloudHelper>();
         cloud.loadFoodParameters = true;
         cloud.foodPrefabs = new List<Food> { prefabs["Meat"].GetComponent<Food>(), prefabs["Berries"].GetComponent<Food>(), prefabs["FoodBag"].GetComponent<Food>() };
-        Build.Serialized(world.gameObject);
-        Build.Serialized(spawner);
     }
 
     /// <summary>A prefab asset, made on first use and kept across scene loads (a new one after an engine reset).</summary>
@@ -46,7 +44,6 @@ public static partial class Scenes
         if (prefabs.TryGetValue(name, out var prefab) && prefab != null) return prefab;
         prefab = Engine.NewPrefab(name);
         make(prefab);
-        Build.Serialized(prefab);
         return prefabs[name] = prefab;
     }
 
@@ -97,7 +94,6 @@ public static partial class Scenes
         so.useBlood = true;
         so.bloodParticles = new[] { Prefab("BloodParticles", p => { }) };
         so.onDeathFallLayerMask = 1 << LayerMask.NameToLayer("Ground");
-        Build.Serialized(so);
         return so;
     }
 }

@@ -116,7 +116,6 @@ public static partial class Scenes
         mm.mainPanel = main;
         mm.cameraMain = camera.GetComponent<Camera>();
         mm.cameraAudioListener = camera.GetComponent<AudioListener>();
-        foreach (var root in new[] { mm.gameObject, settings.gameObject, ui.gameObject, canvas.gameObject }) Build.Serialized(root);
     }
 
     /// <summary>A button that closes one popup and opens another (two GameObject.SetActive calls in a scene).</summary>

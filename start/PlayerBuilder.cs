@@ -101,7 +101,6 @@ public static partial class Scenes
         PlayerBotAbilities(go, trigger, inMenu);
         ShopAbilities(go);
 
-        Build.Serialized(go);
         return player;
     }
 

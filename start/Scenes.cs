@@ -13,23 +13,27 @@ public static partial class Scenes
         SceneManager.Register("game", BuildGame);
     }
 
-    /// <summary>The game settings, read from start/settings.json beside the program (the asset of the editor).</summary>
+    /// <summary>start/settings.json beside the program (the asset of the editor).</summary>
+    static JsonElement SettingsFile()
+    {
+        string path = Path.Combine(System.AppContext.BaseDirectory, "start", "settings.json");
+        using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
+            return doc.RootElement.Clone();
+    }
+
+    /// <summary>The game settings, read from the settings file.</summary>
     public static GameManagerSettings LoadSettings()
     {
         var settings = ScriptableObject.CreateInstance<GameManagerSettings>();
         settings.name = "GameSettings";
-        string path = Path.Combine(System.AppContext.BaseDirectory, "start", "settings.json");
-        using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
-        {
-            var root = doc.RootElement;
-            settings.isAngryAnimal = root.GetProperty("isAngryAnimal").GetBoolean();
-            settings.cloudId = root.GetProperty("cloudId").GetString();
-            settings.amazonStartMoney = root.GetProperty("amazonStartMoney").GetInt32();
-            settings.licensesText = root.GetProperty("licensesText").GetString();
-            settings.inMenuMusic = Build.Clip(root.GetProperty("inMenuMusic").GetString());
-            settings.inGameMusic = Build.Clip(root.GetProperty("inGameMusic").GetString());
-            LoadFlags(root);
-        }
+        var root = SettingsFile();
+        settings.isAngryAnimal = root.GetProperty("isAngryAnimal").GetBoolean();
+        settings.cloudId = root.GetProperty("cloudId").GetString();
+        settings.amazonStartMoney = root.GetProperty("amazonStartMoney").GetInt32();
+        settings.licensesText = root.GetProperty("licensesText").GetString();
+        settings.inMenuMusic = Build.Clip(root.GetProperty("inMenuMusic").GetString());
+        settings.inGameMusic = Build.Clip(root.GetProperty("inGameMusic").GetString());
+        LoadFlags(root);
         return settings;
     }
 

@@ -2,9 +2,7 @@
 // models tab and, in the ages variant, ages), the buy-tab screen, the items with their mannequin previews,
 // and the player's parts the shop sells (a second model, AgeAbility with its ages).
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,9 +19,7 @@ public static partial class Scenes
 
     static bool ReadSetting(string key)
     {
-        string path = Path.Combine(System.AppContext.BaseDirectory, "start", "settings.json");
-        using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
-            return doc.RootElement.TryGetProperty(key, out var value) && value.GetBoolean();
+        return SettingsFile().TryGetProperty(key, out var value) && value.GetBoolean();
     }
 
     /// <summary>
@@ -81,7 +77,6 @@ public static partial class Scenes
         {
             var prefabs = Build.Node("GamePrefabs");
             SetField(prefabs.AddComponent<GamePrefabs>(), "prefabs", GamePrefabsAsset());
-            Build.Serialized(prefabs);
         }
 
         var ctrl = Build.Panel("ShopController", shop).AddComponent<ShopController>();
@@ -151,7 +146,6 @@ public static partial class Scenes
         Build.Button("ButtonBuyTab", buy.transform, buy.Buy);
         Build.Button("ButtonCloseBuyTab", buy.transform, buy.Close);
         ctrl.buyTabScreen = buy;
-        Build.Serialized(ctrl.gameObject);
     }
 
     static Tab ShopTab(ShopController ctrl, Transform bar, string name, ShopPanel panel)

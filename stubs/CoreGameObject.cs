@@ -82,6 +82,7 @@ namespace UnityEngine
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)Create(type);
+            FillSerialized(c);
             c.gameObject = this;
             components.Add(c);
             if (c is MonoBehaviour mb && InScene) Engine.behaviours.Add(mb);

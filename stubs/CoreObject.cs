@@ -135,6 +135,46 @@ namespace UnityEngine
             foreach (var child in go.transform.children) Collect(child.gameObject, list);
         }
 
+        static bool IsScript(Type t)
+        {
+            return t.Assembly != typeof(Object).Assembly && t.Assembly != typeof(object).Assembly && !t.Assembly.GetName().Name.StartsWith("System");
+        }
+
+        /// <summary>
+        /// What Unity's serializer gives a new script or asset: serialized arrays, lists, strings and
+        /// [Serializable] class fields that are null become empty.
+        /// </summary>
+        internal static void FillSerialized(object target, int depth = 0)
+        {
+            if (!IsScript(target.GetType()) || depth > 6 || (depth > 0 && target is Object)) return;
+            for (var t = target.GetType(); t != null && IsScript(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+                    object value = f.GetValue(target);
+                    if (value == null)
+                    {
+                        value = Empty(f.FieldType);
+                        if (value == null) continue;
+                        f.SetValue(target, value);
+                    }
+                    if (value is IList list && !(value is Array a && a.GetType().GetElementType().IsValueType))
+                        foreach (var item in list) { if (item != null) FillSerialized(item, depth + 1); }
+                    else FillSerialized(value, depth + 1);
+                }
+        }
+
+        static object Empty(Type type)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return type.GetGenericArguments()[0].IsInterface ? null : Activator.CreateInstance(type);
+            bool ours = IsScript(type) || type.Assembly == typeof(Object).Assembly;
+            if (!ours || !type.IsClass || !type.IsSerializable || type.IsAbstract || typeof(Object).IsAssignableFrom(type)) return null;
+            return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+        }
+
         internal static object Create(Type type)
         {
             try { return Activator.CreateInstance(type, true); }
@@ -273,6 +313,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Create(type);
+            FillSerialized(so);
             so.name = "";
             Engine.Call(so, "Awake");
             Engine.Call(so, "OnEnable");
