@@ -1,22 +1,27 @@
 // The player's moving and needs abilities beyond the stats (sprint, long jump with its fatigue and flight
 // distance, regeneration, howl), and their HUD controls: the forward/back hold buttons, the sprint hold
-// button, the long jump button and the cooldown overlays the abilities' code looks for. JumpAbility is not
-// here: it pushes a Rigidbody-moved animal (and says to use the long jump), and this player walks by its
-// CharacterController.
+// button, the long jump button and the cooldown overlays the abilities' code looks for. JumpAbility pushes a
+// Rigidbody-moved animal (and says to use the long jump), so it takes the long jump's place in the rigidbody
+// variant, where the player has a body instead of its CharacterController (which the long jump moves).
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes
 {
     /// <summary>The abilities as child objects of the player (BuildPlayer calls this for both scenes).</summary>
+    /// <summary>The rigidbody variant (settings.json "rigidbodyBody"): the player jumps by JumpAbility.</summary>
+    public static bool RigidbodyBody = ReadSetting("rigidbodyBody");
+
     static void PlayerAbilities(GameObject player)
     {
         var sprint = Ability<SprintAbility>(player, "Sprint");
         sprint.enduranceDecrease = 10f;
         sprint.perLevelSpeedMultipliers = new[] { 1.8f, 1.9f, 2f, 2.1f, 2.2f, 2.3f };
 
-        var longJump = Ability<LongJumpAbility>(player, "LongJump");
-        longJump.jumpKoef = 2f;
+        if (RigidbodyBody)
+            Ability<JumpAbility>(player, "Jump").perLevelMultiplier = new[] { 1.2f, 1.3f, 1.4f, 1.5f, 1.6f, 1.7f };
+        else
+            Ability<LongJumpAbility>(player, "LongJump").jumpKoef = 2f;
         var fatigue = Ability<FatigueAbility>(player, "Fatigue");
         fatigue.perLevelStats = new[] { 20f, 18f, 16f, 14f, 12f, 10f };
         fatigue.currentFatigue = 20f;
@@ -51,8 +56,11 @@ public static partial class Scenes
         sprint.forwardButton = forward;
 
         var longJump = player.GetComponentInChildren<LongJumpAbility>(true);
-        longJump.jumpButton = Build.Button("ButtonLongJump", controls, longJump.Act);
-        Cooldown(longJump.jumpButton);
+        if (longJump != null)
+        {
+            longJump.jumpButton = Build.Button("ButtonLongJump", controls, longJump.Act);
+            Cooldown(longJump.jumpButton);
+        }
 
         // The overlays the abilities' code drives: SuperAttack starts its timer itself; the howl only scales it,
         // so its button starts the 60 s cooldown after the howl.

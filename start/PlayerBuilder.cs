@@ -29,14 +29,24 @@ public static partial class Scenes
 
         if (!inMenu)
         {
-            var cc = go.AddComponent<CharacterController>();
-            cc.center = new Vector3(0f, 1f, 0f);
-            cc.radius = 0.5f;
-            cc.height = 2f;
-            // Kept for Health: death freezes it, Resurrect frees it.
+            if (RigidbodyBody)
+            {
+                var capsule = go.AddComponent<CapsuleCollider>();
+                capsule.center = new Vector3(0f, 1f, 0f);
+                capsule.radius = 0.5f;
+                capsule.height = 2f;
+            }
+            else
+            {
+                var cc = go.AddComponent<CharacterController>();
+                cc.center = new Vector3(0f, 1f, 0f);
+                cc.radius = 0.5f;
+                cc.height = 2f;
+            }
+            // Kept for Health: death freezes it, Resurrect frees it. The rigidbody variant is moved by it.
             var rb = go.AddComponent<Rigidbody>();
-            rb.isKinematic = true;
-            rb.useGravity = false;
+            rb.isKinematic = !RigidbodyBody;
+            rb.useGravity = RigidbodyBody;
             rb.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
         }
 

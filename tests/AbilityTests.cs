@@ -1,4 +1,4 @@
-// The player's abilities (J16 move, J17 long jump, J19 needs, J21 howl, J25 customization at start) through the
+// The player's abilities (J16 move, J17 jump and long jump, J19 needs, J21 howl, J25 customization at start) through the
 // start program's game scene, and the rules they rest on (forced sleep, hunger and thirst, regeneration).
 using System.Linq;
 using UnityEngine;
@@ -92,6 +92,30 @@ public class AbilityTests
         Assert.InRange(P.transform.position.y, 0f, 0.01f);
         Assert.InRange(P.transform.position.z, 4f, 8f);
         Assert.StartsWith("abilities: Move,", Line(runner, "abilities:"));
+    }
+
+    // J17 (the rigidbody variant): the jump costs 10 endurance, throws the body up and gravity brings it down.
+    [Fact]
+    public void JumpThrowsTheRigidbodyPlayerUpAndItFallsBack()
+    {
+        bool body = Scenes.RigidbodyBody;
+        Scenes.RigidbodyBody = true;
+        try
+        {
+            var runner = StartGame();
+            Stat<Endurance>().Value = 50f;
+            runner.Execute("tap ButtonJump");
+            // Less the frame's regeneration.
+            Assert.InRange(Stat<Endurance>().Value, 40f, 41f);
+            runner.Execute("wait 0.3");
+            Assert.InRange(P.transform.position.y, 1f, 2f);
+            runner.Execute("wait 1");
+            Assert.InRange(P.transform.position.y, 0f, 0.01f);
+        }
+        finally
+        {
+            Scenes.RigidbodyBody = body;
+        }
     }
 
     // J19: eating raises satiety and health (a tap with no food in reach does nothing), drinking in the lake
