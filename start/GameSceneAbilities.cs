@@ -8,10 +8,10 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    /// <summary>The abilities as child objects of the player (BuildPlayer calls this for both scenes).</summary>
     /// <summary>The rigidbody variant (settings.json "rigidbodyBody"): the player jumps by JumpAbility.</summary>
     public static bool RigidbodyBody = ReadSetting("rigidbodyBody");
 
+    /// <summary>The abilities as child objects of the player (BuildPlayer calls this for both scenes).</summary>
     static void PlayerAbilities(GameObject player)
     {
         var sprint = Ability<SprintAbility>(player, "Sprint");
