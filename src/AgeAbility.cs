@@ -263,6 +263,7 @@ public class AgeAbility : CustomizeAbillity
         if (health != null)
         {
             health.maxValueMultiplier = multiplier;
+            health.UpdateLevel();
         }
     }
 }

@@ -14,11 +14,8 @@ public class BreakAbility : Ability
         // Registers with the animal to receive its collision callbacks.
         animal.collisionCheckers.Add(this);
         attackAbility = GetAbility<AttackAbility>();
-        if(breakOnAttack && attackAbility != null)
-        {
-            attackAbility.Attack += OnAttack;
-        }
         longJump = GetAbility<LongJumpAbility>();
+        base.AbilityStart();
     }
 
     protected override void OnActivate()
@@ -26,6 +23,8 @@ public class BreakAbility : Ability
         base.OnActivate();
         if (breakOnAttack && attackAbility != null)
         {
+            // Reactivation runs this twice (from OnEnable and from ChangeState): off first, so one handler stays.
+            attackAbility.Attack -= OnAttack;
             attackAbility.Attack += OnAttack;
         }
     }

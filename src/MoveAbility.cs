@@ -86,9 +86,17 @@ public class MoveAbility : BaseMoveAbility
 		}
 	}
 
-	public override void Act()
+	protected override void UpdateAnimator()
 	{
-		base.Act();
+		base.UpdateAnimator();
+		// Strong sideways input (over 0.3) takes 0.3 off the current moveForward value before
+		// blending, so the roll eases off during hard turns.
+		float num = Mathf.Lerp(animal.animators[0].GetFloat("moveForward") - ((!(Mathf.Abs(moveDirection.x) > 0.3f)) ? 0f : 0.3f), moveDirection.z * speedMultiplier, Time.deltaTime * 12f);
+		RotateModel(num);
+	}
+
+	protected override void Move()
+	{
 		// Backward input is scaled down, so with maxMoveBackSpeed 0.3 full reverse gives 0.3 of
 		// forward speed.
 		if (moveDirection.z < 0f)
@@ -101,19 +109,6 @@ public class MoveAbility : BaseMoveAbility
 		{
 			moveDirection.Normalize();
 		}
-	}
-
-	protected override void UpdateAnimator()
-	{
-		base.UpdateAnimator();
-		// Strong sideways input (over 0.3) takes 0.3 off the current moveForward value before
-		// blending, so the roll eases off during hard turns.
-		float num = Mathf.Lerp(animal.animators[0].GetFloat("moveForward") - ((!(Mathf.Abs(moveDirection.x) > 0.3f)) ? 0f : 0.3f), moveDirection.z * speedMultiplier, Time.deltaTime * 12f);
-		RotateModel(num);
-	}
-
-	protected override void Move()
-	{
 		// Speed follows the flattened facing, not moveDirection, so x only turns the body and
 		// never strafes.
 		totalVelocity = animal.animalTransform.forward.XZ().normalized * moveDirection.z * moveSpeed * speedMultiplier;

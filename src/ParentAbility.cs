@@ -43,6 +43,7 @@ public class ParentAbility : Ability
             var newChild = SpawnChild();
             // Scatters each restored child within 1 unit on x and z.
             newChild.animal.animalTransform.position = newChild.animal.animalTransform.position.RandomizeXZ(1);
+            OnChildBorn(newChild);
         }
         foreach (var child in childs)
         {
@@ -75,6 +76,7 @@ public class ParentAbility : Ability
     public void OnChildBorn(ChildAbility child)
     {
         childs.Add(child);
+        PlayerPrefs.SetInt("childsCount", childs.Count);
         var age = child.GetAbility<AgeAbility>();
         var health = child.GetAbility<Health>();
         health.Death += OnChildDies;
@@ -87,6 +89,7 @@ public class ParentAbility : Ability
         {
             makeChildAbility.RemoveDeactivator(child);
             childs.Remove(child);
+            PlayerPrefs.SetInt("childsCount", childs.Count);
         }
         // Once the last child is gone, makeChildAbility's own deactivator is lifted.
         if(childs.Count == 0)
@@ -112,6 +115,7 @@ public class ParentAbility : Ability
         var age = grownChild.GetAbility<AgeAbility>();
         age.Set(growUpAge);
         childs.Remove(grownChild);
+        PlayerPrefs.SetInt("childsCount", childs.Count);
         var grown = new GrownChild(grownChild, grownChild.animal.animalTransform.position);
         Instantiate(GamePrefabs.Prefabs.childGrowUpParticles, grownChild.transform.position, GamePrefabs.Prefabs.childGrowUpParticles.transform.rotation);
         grownChilds.Add(grown);

@@ -27,8 +27,9 @@ public class SplashBloodAbility : Ability
         base.OnActivate();
         if (health != null)
         {
-            // Subscribes again on every activation; OnDeactivate removes the handler to keep
-            // things balanced.
+            // Reactivation runs this twice (from OnEnable and from ChangeState): off first, so one
+            // handler stays; OnDeactivate removes it.
+            health.Damaged -= OnDamage;
             health.Damaged += OnDamage;
         }
     }

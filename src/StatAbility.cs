@@ -103,6 +103,7 @@ abstract public class StatAbility : PassiveAbility
         perLevelBonus = data.perLevelBonus;
         baseRegeneration = data.regeneration;
         perLevelRegenerationBonus = data.perLevelRegenerationBonus;
+        UpdateLevel();
     }
 
 }

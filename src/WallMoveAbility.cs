@@ -209,7 +209,7 @@ public class WallMoveAbility : BaseMoveAbility
         {
             StopCoroutine(fallCoroutine);
         }
-        animal.rb.useGravity = false;
+        animal.useGravity = false;
     }
 
     // процесс отлипания
@@ -222,7 +222,7 @@ public class WallMoveAbility : BaseMoveAbility
         // once.
         animal.animalTransform.Translate(Vector3.up * 0.1f);
         animal.animalTransform.eulerAngles = animal.animalTransform.eulerAngles.Y();
-        animal.rb.useGravity = true;
+        animal.useGravity = true;
         while (falling)
         {
             // Held on every frame so physics cannot tip the body over while it falls.
@@ -230,7 +230,7 @@ public class WallMoveAbility : BaseMoveAbility
             yield return null;
         }
 
-        animal.rb.useGravity = false;
+        animal.useGravity = false;
     }
 
     protected override void CastPlayerJoystick()

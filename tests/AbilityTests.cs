@@ -55,6 +55,13 @@ public class AbilityTests
         runner.Execute("release ButtonForward");
         Assert.InRange(P.transform.position.x - x, 4f, 5f);
 
+        // Backwards at maxMoveBackSpeed (0.3) of the forward speed.
+        x = P.transform.position.x;
+        runner.Execute("hold ButtonBack");
+        runner.Execute("wait 1");
+        runner.Execute("release ButtonBack");
+        Assert.InRange(x - P.transform.position.x, 1f, 1.5f);
+
         x = P.transform.position.x;
         runner.Execute("hold ButtonSprint");
         Assert.Contains("Sprint", Line(runner, "abilities:"));

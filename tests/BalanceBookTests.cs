@@ -57,12 +57,14 @@ public class BalanceBookTests
         SetCell("PlayerAbilities", "Attack", "perLevelBonus", 5f);
         SetCell("Food", "Meat", "satiety", 45f);
         SetCell("WolfAbilities", "Move", "baseLevel", 5f);
+        SetCell("DeerAbilities", "Health", "baseLevel", 33f);
         ReloadBookAndPlay();
         Assert.Equal(6f, MoveSpeed);
         Assert.Equal(new[] { 10f, 15f, 20f, 25f, 30f, 35f }, Player.Instance.GetAbility<AttackAbility>().perLevelDamage);
         Assert.Equal(45f, MeatSatiety);
         Assert.NotEmpty(WolfSpeeds);
         Assert.All(WolfSpeeds, speed => Assert.Equal(5f, speed));
+        Assert.Contains("Deer Enemie 33/33", ScreenText.Describe());
         Assert.All(Object.FindObjectsOfType<Food>().Where(f => f.name.StartsWith("Meat")), f => Assert.Equal(45f, f.satietyRestore));
     }
 

@@ -130,6 +130,8 @@ public class BotTests
         Assert.True(player.position.y > 2f && player.eulerAngles.x > 260f);
         runner.Execute("tap ButtonFallOff");
         Assert.True(player.eulerAngles.x < 1f);
+        runner.Execute("wait 1");
+        Assert.True(player.position.y < 0.01f);
         Assert.Contains("move: Move", runner.Execute("tap ButtonWalk"));
     }
 
@@ -223,6 +225,7 @@ public class BotTests
         Assert.Contains("eggs 1", Wild.Line(runner, "props:"));
         runner.Execute("wait 12");
         Assert.Contains("allies: 0  children: 1  grown: 0", runner.Show());
+        Assert.Equal(1, PlayerPrefs.GetInt("childsCount"));
         var cub = Wild.Bot("Cub");
         Assert.Contains(" child CubAge", Wild.Line(runner, "bots:"));
         Assert.True(Vector3.Distance(cub.transform.position, home.position) < 2f);
@@ -242,11 +245,21 @@ public class BotTests
         Assert.Contains("Cub Ally 60/60", Wild.Line(runner, "bots:"));
         Assert.Contains(" GrownAge", Wild.Line(runner, "bots:"));
         Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+        Assert.Equal(0, PlayerPrefs.GetInt("childsCount"));
 
         SceneManager.LoadScene("game");
         runner.Execute("wait 0.5");
         Assert.Contains("grown: 1", runner.Show());
         Assert.StartsWith("bots: Cub Ally 60/60", Wild.Line(runner, "bots:"));
         Assert.Contains(" GrownAge", Wild.Line(runner, "bots:").Split(';')[0]);
+    }
+
+    // J24: a child not yet grown at the end of a run is back in the next, its parent's ally.
+    [Fact]
+    public void AnUngrownChildIsBackOnTheNextRun()
+    {
+        var runner = TestGame.InGame("childsCount", 1);
+        Assert.StartsWith("bots: Cub Ally 60/60", Wild.Line(runner, "bots:"));
+        Assert.Contains("allies: 1", runner.Show());
     }
 }

@@ -52,6 +52,17 @@ public class FightTests
         Assert.Equal(money + 25, BralaRel.GameManager.Instance.scores);
         Assert.Contains("blood", Wild.Line(runner, "props:"));
 
+        // After a sleep at home a bite still takes 10 hp off the crate, and a hurt player splashes once.
+        player.position = Object.FindObjectOfType<Home>().transform.position - new Vector3(0f, 0f, 3f);
+        player.rotation = Quaternion.identity;
+        runner.Execute("wait 0.2");
+        runner.Execute("tap ButtonSleep");
+        runner.Execute("wait 3");
+        Assert.Contains("timeScale: 0", runner.Show());
+        runner.Execute("wait 9");
+        Player.Instance.GetAbility<Health>().ApplyDamage(null, "test", 5f);
+        runner.Execute("wait 0.1");
+        Assert.EndsWith("blood 1", Wild.Line(runner, "props:"));
         player.position = new Vector3(0f, 0f, -3.9f);
         player.rotation = Quaternion.LookRotation(new Vector3(0f, 0f, -1f), Vector3.up);
         runner.Execute("wait 0.1");

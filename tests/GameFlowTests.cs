@@ -96,6 +96,7 @@ public class GameFlowTests
         {
             PlayerPrefs.SetInt("tutorialShown", 1);
             PlayerPrefs.SetInt("currentLevel", Scenes.LevelCount - 1);
+            PlayerPrefs.SetInt("levelCurrent", Scenes.LevelCount - 1);
         });
         Assert.Equal(Scenes.LevelCount, PlayerPrefs.GetInt("levelMax"));
         GameManager.Instance.Win();
@@ -104,7 +105,9 @@ public class GameFlowTests
         Assert.Equal(Scenes.LevelCount, PlayerPrefs.GetInt("currentLevel"));
         Assert.Equal("Mission" + Scenes.LevelCount, MissionManager.Instance.currentMission.name);
 
+        // The stars of the level that Next Level started are saved under its number.
         GameManager.Instance.Win();
+        Assert.True(PlayerPrefs.GetInt("levelStars" + Scenes.LevelCount) > 0);
         runner.Execute("tap ButtonNextLevel");
         Assert.Equal(Scenes.LevelCount, PlayerPrefs.GetInt("currentLevel"));
         Assert.Contains("state: Game", runner.Show());

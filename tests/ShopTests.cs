@@ -118,6 +118,7 @@ public class ShopTests
         {
             var runner = StartGame();
             Assert.Contains("skin SkinBrown scale 0.6", runner.Show());
+            Assert.Contains("stats: Health 50/50,", runner.Show());
             Assert.DoesNotContain(", Attack,", runner.Show());
             Assert.Equal("Mission0", MissionManager.Instance.currentMission.name);
             GameManager.Instance.AddMoney(300);
@@ -129,6 +130,7 @@ public class ShopTests
             Assert.Contains("money: 0", teen);
             Assert.Contains("AgeName \"Teen\"  preview<SkinBrown>  AgeName \"Adult\"  AgePrice \"600\"", teen);
             Assert.Contains("skin SkinBrown scale 0.8", teen);
+            Assert.Contains("stats: Health 50/80,", teen);
             Assert.Contains(", Attack,", runner.Show());
             Assert.Equal("Mission1", MissionManager.Instance.currentMission.name);
             Assert.Equal(1, Pref("Customizable_AgeAbility_selected"));

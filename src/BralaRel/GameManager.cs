@@ -252,6 +252,7 @@ namespace BralaRel
             {
                 PlayerPrefs.SetInt("currentLevel", PlayerPrefs.GetInt("currentLevel") + 1);
             }
+            PlayerPrefs.SetInt("levelCurrent", PlayerPrefs.GetInt("currentLevel"));
 
             SceneManager.LoadScene("game");
         }
