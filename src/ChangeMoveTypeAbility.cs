@@ -20,9 +20,9 @@ public class ChangeMoveTypeAbility : PassiveAbility
     /// </summary>
     public override void AbilityAwake()
     {
-        base.AbilityStart();
         pathFind = GetAbility<PathFindAbility>();
         moves = GetAbilities<BaseMoveAbility>();
+        base.AbilityStart();
     }
 
     public override void Act()
@@ -36,7 +36,7 @@ public class ChangeMoveTypeAbility : PassiveAbility
             ChangeMoveType(targetMove);
         }
 
-        if (pathFind != null && prevTarget != pathFind.target)
+        if (prevTarget != pathFind.target)
         {
             prevTarget = pathFind.target;
             if (prevTarget != null)

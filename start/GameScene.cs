@@ -1,7 +1,8 @@
 // Scene 2, game: the player and camera (GameScenePlayer.cs), the HUD and panels (GameSceneHud.cs),
 // the world that WorldInit and GamePrefabs spawn (GameSceneWorld.cs), the missions (GameSceneMissions.cs),
 // the HUD layouts and the map (GameSceneMap.cs).
-// Creation order is wake order: the player wakes first, so its abilities find their HUD wired.
+// Creation order is wake order: the cheat panel first (to hear the scene's logs), then the player, so its
+// abilities find their HUD wired.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,6 +13,7 @@ public static partial class Scenes
 
     static void BuildGame()
     {
+        BuildCheats();
         var player = BuildGamePlayer();
         BuildInterfaceChanger();
         BuildMissions();

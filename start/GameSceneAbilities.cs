@@ -16,6 +16,8 @@ public static partial class Scenes
     {
         var sprint = Ability<SprintAbility>(player, "Sprint");
         sprint.enduranceDecrease = 10f;
+        // It switches its button back on in its Update (enough endurance), so its object stays on.
+        sprint.disableAbilityItself = false;
         sprint.perLevelSpeedMultipliers = new[] { 1.8f, 1.9f, 2f, 2.1f, 2.2f, 2.3f };
 
         if (RigidbodyBody)

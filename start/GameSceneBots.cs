@@ -32,6 +32,8 @@ public static partial class Scenes
             Area("Lair", go.transform, new Vector3(0f, 0f, 55f), 0f, 1, 1, 150f, Prefab("Boss", Boss)),
             Area("Road", go.transform, CarRoute[0], 0f, 1, 1, 300f, Prefab("Car", Car))
         };
+        // The lair is a fixed point on the map (the boss's own mark goes where it goes).
+        manager.botAreas[5].pointsContainer.GetChild(0).gameObject.AddComponent<MapMarkCreater>().ObjectType = LegendPointType.Boss;
         // The boss is hidden, not removed, when far.
         manager.botAreas[5].destroyBotsOnDistance = false;
 
@@ -284,6 +286,8 @@ public static partial class Scenes
         Ability<PredatorAbility>(go, "Predator").triggerCollider = trigger;
 
         Ability<ChangeMoveTypeAbility>(go, "MoveType");
+        // ChangeMoveTypeAbility follows its target's way of moving (the player has none).
+        Ability<PathFindAbility>(go, "PathFind");
         var fly = Ability<FlyAbility>(go, "Fly");
         fly.moveSpeed = 6f;
         fly.rotateSpeed = 120f;

@@ -45,7 +45,7 @@ public static partial class Scenes
         var game = gm.panels.Find(p => p.state == GameState.Game).gameObjects[0].transform;
         BuildCamera(player, game);
         BuildDoor(new Vector3(0f, 0f, 14f));
-        BuildCheats(gm, gm.GetComponent<UIController>(), game);
+        CheatTaps(gm, gm.GetComponent<UIController>(), game);
         BuildAds(gm, game);
         Build.Node("PerfomanceChecker").AddComponent<PerfomanceChecker>();
     }
@@ -86,18 +86,25 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// The cheat panel: a canvas that Cheats hides at once and keeps across scenes. Ten taps switching
-    /// between CheatsLeft and CheatsRight show its button, which opens the panel (the game pauses) with
-    /// the cheats and the log console. Each stat bar has a disabled Button that Cheats switches on (after
-    /// a scene load) to refill the stat.
+    /// Ten taps switching between CheatsLeft and CheatsRight show the cheats' button. Each stat bar (of
+    /// both layouts) has a disabled Button that Cheats switches on (after a scene load) to refill the stat.
     /// </summary>
-    static void BuildCheats(GameManager gm, UIController ui, Transform game)
+    static void CheatTaps(GameManager gm, UIController ui, Transform game)
     {
         Build.Button("CheatsLeft", game, () => gm.TapEnableCheats(true));
         Build.Button("CheatsRight", game, () => gm.TapEnableCheats(false));
-        foreach (var bar in ui.statsLayout.GetComponentsInChildren<StatBar>(true))
-            bar.gameObject.AddComponent<Button>().enabled = false;
+        foreach (var layout in ui.interfacesList)
+            foreach (var bar in layout.statsLayout.GetComponentsInChildren<StatBar>(true))
+                bar.gameObject.AddComponent<Button>().enabled = false;
+    }
 
+    /// <summary>
+    /// The cheat panel: a canvas that Cheats hides at once and keeps across scenes. Its button opens the
+    /// panel (the game pauses) with the cheats and the log console. Built first in the scene, so that it
+    /// wakes first and hears the scene's logs (the first makes its log list, which opening the panel reads).
+    /// </summary>
+    static void BuildCheats()
+    {
         var cheats = Build.Canvas("Cheats").gameObject.AddComponent<Cheats>();
         var root = cheats.transform;
         cheats.enableCheatsPanelButton = Build.Button("CheatsButton", root, () => cheats.OpenPanel(true)).GetComponent<Image>();

@@ -27,6 +27,7 @@ public static partial class Scenes
     /// <summary>
     /// Classic is the HUD that BuildGameHud made; Alternative has its own money counter, a row of stat
     /// bars and mission texts. The chosen layout's parts are switched on and the stats point at its bars.
+    /// The shop's money counter (after the HUD's in UIController's list) counts in both and is switched by neither.
     /// </summary>
     static void BuildLayouts(UIController ui, Player player, Transform game, Transform pause)
     {
@@ -35,7 +36,7 @@ public static partial class Scenes
         var row = Build.Panel("StatsAlt", game).AddComponent<HorizontalLayoutGroup>();
         var alternative = new UIController.InterfaceComponents
         {
-            interfaceType = InterfaceTypes.Alternative, moneyCounters = new[] { Build.Text("MoneyAlt", game, "0") }, statsLayout = row,
+            interfaceType = InterfaceTypes.Alternative, moneyCounters = ui.moneyCounters.Skip(1).Prepend(Build.Text("MoneyAlt", game, "0")).ToArray(), statsLayout = row,
             missionInfo = Build.Text("MissionInfoAlt", game), pauseMissionInfo = Build.Text("MissionInfoAlt", pause)
         };
         ui.interfacesList = new List<UIController.InterfaceComponents> { classic, alternative };
@@ -48,7 +49,7 @@ public static partial class Scenes
 
     static InterfaceElements Elements(UIController.InterfaceComponents parts, IEnumerable<BarAbility> bars)
     {
-        var objects = parts.moneyCounters.Select(t => t.gameObject).Concat(new[] { parts.statsLayout.gameObject, parts.missionInfo.gameObject, parts.pauseMissionInfo.gameObject }).ToList();
+        var objects = parts.moneyCounters.Take(1).Select(t => t.gameObject).Concat(new[] { parts.statsLayout.gameObject, parts.missionInfo.gameObject, parts.pauseMissionInfo.gameObject }).ToList();
         return new InterfaceElements { interfaceName = parts.interfaceType, GameElements = objects, StartGameObjects = objects, abilities = bars.ToList() };
     }
 

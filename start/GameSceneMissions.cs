@@ -1,6 +1,7 @@
 // Scene 2, game: the missions (MissionManager with one Mission per level and its tasks), GameRewardsController
 // that pays for kills, meals and children, RecordsCounter for the AngryAnimal records, and the resurrect button.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using BralaRel;
 
@@ -15,8 +16,13 @@ public static partial class Scenes
     {
         var manager = Build.Node("MissionManager");
         manager.AddComponent<MissionManager>();
-        Mission(manager, "Mission0", 0, null);
-        Mission(manager, "Mission1", 100, Task("Eat 3 times", TaskType.Eat, 3), Task("Defeat 3 not aggressive animals", TaskType.KillPeacefulAnimal, 3));
+        // In the ages variant each age plays the mission of its number: the child grows up first, then makes up
+        // tasks; the teen grows to adult last.
+        var free = Mission(manager, "Mission0", 0, Ages ? new[] { Task("Grow to teenager", TaskType.GrowUp, 1) } : null);
+        free.generate = true;
+        free.canWin = false;
+        var growAdult = Ages ? new[] { Task("Grow to adult", TaskType.GrowUp, 1) } : new Task[0];
+        Mission(manager, "Mission1", 100, new[] { Task("Eat 3 times", TaskType.Eat, 3), Task("Defeat 3 not aggressive animals", TaskType.KillPeacefulAnimal, 3) }.Concat(growAdult).ToArray());
         Mission(manager, "Mission2", 150, Task("Defeat 2 agressive animals", TaskType.KillPredator, 2), Task("Eat 6 times", TaskType.Eat, 6));
         Mission(manager, "Mission3", 200, Task("Find female", TaskType.FindFemale, 1), Task("Get female to home", TaskType.MoveFemaleToHome, 1), Task("Make a child", TaskType.MakeAChild, 1));
         Mission(manager, "Mission4", 250, Task("Feed a child 3 times", TaskType.GrowAChild, 3), Task("Get your child to a group", TaskType.GetChildToAGroup, 1));

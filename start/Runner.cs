@@ -1,4 +1,4 @@
-// The typed commands: tap, hold, release, axis, drag, pinch, wait, show, prefs, quit.
+// The typed commands: tap, hold, release, slide, axis, drag, pinch, wait, show, prefs, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -71,6 +71,16 @@ public class Runner
                 else UIInput.PointerUp(target);
                 break;
             }
+            case "slide":
+            {
+                if (parts.Length != 3 || !TryNumber(parts[2], out number)) return "usage: slide NAME VALUE";
+                var slider = Find<Slider>(parts[1], s => s.interactable && s.enabled);
+                if (slider == null) return "no active slider named '" + parts[1] + "'";
+                UIInput.PointerDown(slider.gameObject);
+                slider.value = number;
+                UIInput.PointerUp(slider.gameObject);
+                break;
+            }
             case "axis":
                 if (parts.Length != 3 || !TryNumber(parts[2], out number)) return "usage: axis NAME VALUE";
                 CrossPlatformInputManager.SetAxis(parts[1], number);
@@ -99,7 +109,7 @@ public class Runner
                 Engine.Run(number);
                 return null;
             default:
-                return "unknown command '" + command + "' (tap, hold, release, axis, drag, pinch, wait, show, prefs, quit)";
+                return "unknown command '" + command + "' (tap, hold, release, slide, axis, drag, pinch, wait, show, prefs, quit)";
         }
         Engine.Run(SettleTime);
         return null;

@@ -16,7 +16,7 @@ public static class ScreenText
         var gm = Object.FindObjectOfType<BralaRel.GameManager>();
         sb.Append("scene: " + SceneManager.GetActiveScene().name);
         if (gm != null) sb.Append("  state: " + gm.state + "  money: " + gm.scores);
-        sb.Append("  timeScale: " + Number(Time.timeScale));
+        sb.Append("  timeScale: " + Number(Time.timeScale) + "  sound: " + Number(SoundManager.globalSoundsVolume) + "  music: " + Number(SoundManager.globalMusicVolume));
         foreach (var canvas in Engine.Live<Canvas>().ToList())
             foreach (Transform panel in canvas.transform)
             {

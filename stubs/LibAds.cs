@@ -1,4 +1,4 @@
-// Replacement for the outside ad libraries (AdvertisingPack, AdsLoader, UnityMonetizationContent, AdRewardManager, IntervalAds, MopubController): plain stand-ins that write what they are asked to the console. No ad is ever shown or paid.
+// Replacement for the outside ad libraries (AdvertisingPack, AdsLoader, UnityMonetizationContent, AdRewardManager, IntervalAds, MopubController): plain stand-ins that write what they are asked to the console. No ad is paid; the only one "shown" is IntervalAds' interstitial, printed.
 using System;
 using System.Collections;
 using System.Linq;
@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace AdvertisingPack
 {
-    // Nothing shows ads here, so these events are never raised.
+    // Only the interstitial is ever "shown" (IntervalAds); the rewarded video's events are never raised.
 #pragma warning disable CS0067
     public static class Advertising
     {
@@ -15,6 +15,14 @@ namespace AdvertisingPack
         {
             public static event Action OnImpression;
             public static event Action OnFinished;
+
+            /// <summary>An interstitial starts and ends at once: nothing is drawn, nothing paid.</summary>
+            internal static void Show()
+            {
+                Debug.Log("[ads] interstitial shown");
+                OnImpression?.Invoke();
+                OnFinished?.Invoke();
+            }
         }
 
         public static class RewardedVideo
@@ -154,20 +162,31 @@ public class AdRewardManager : MonoSingleton<AdRewardManager>
     }
 }
 
-/// <summary>Interval ads: the instance present in the scene; holding only records until when.</summary>
+/// <summary>Interval ads: the instance present in the scene shows an interstitial every Interval seconds of play, later while held.</summary>
 public class IntervalAds : MonoBehaviour
 {
+    public const float Interval = 60f;
+
     public static IntervalAds Instance { get; private set; }
+    private float next;
     private float holdUntil;
 
     private void Awake()
     {
         Instance = this;
+        next = Time.time + Interval;
+    }
+
+    private void Update()
+    {
+        if (Time.time < next || Time.time < holdUntil) return;
+        next = Time.time + Interval;
+        AdvertisingPack.Advertising.Interstitial.Show();
     }
 
     public void HoldIntervalAdsForSeconds(float seconds)
     {
-        holdUntil = Mathf.Max(holdUntil, Time.unscaledTime + seconds);
+        holdUntil = Mathf.Max(holdUntil, Time.time + seconds);
         Debug.Log("[ads] interval ads held for " + seconds + " s");
     }
 }

@@ -126,7 +126,9 @@ namespace UnityEngine.EventSystems
             foreach (var handler in target.GetComponents<T>())
             {
                 if (handler is Behaviour b && !b.isActiveAndEnabled) continue;
-                call(handler);
+                // As Unity's ExecuteEvents: a handler's exception is logged and the event goes on.
+                try { call(handler); }
+                catch (System.Exception e) { Debug.LogException(e); }
                 handled = true;
             }
             return handled;

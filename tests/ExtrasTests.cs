@@ -120,7 +120,7 @@ public class ExtrasTests
     }
 
     // J33: the ad requests reach the Android bridge and pay nothing; AdsControl holds interval ads after
-    // damage and counts deaths; JoystickAds lets go of the stick when an ad starts.
+    // damage and counts deaths.
     [Fact]
     public void AdRequestsReachTheBridge()
     {
@@ -154,12 +154,6 @@ public class ExtrasTests
             Assert.Equal(0, PlayerPrefs.GetInt("countWinLose"));
             runner.Execute("tap ButtonRestart");
 
-            runner.Execute("axis Vertical 1");
-            runner.Execute("hold ButtonForward");
-            var impression = typeof(Advertising.Interstitial).GetField("OnImpression", BindingFlags.Static | BindingFlags.NonPublic);
-            ((Action)impression.GetValue(null))();
-            Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Vertical"));
-            Assert.False(GameObject.Find("ButtonForward").GetComponent<ControlsButton>().active);
             runner.Execute("tap ButtonPause");
             runner.Execute("tap ButtonMainMenu");
             runner.Execute("tap ButtonNextPanel");
@@ -174,6 +168,36 @@ public class ExtrasTests
         {
             Console.SetOut(stdout);
         }
+    }
+
+    // J33: a minute into play an interstitial shows and JoystickAds lets go of the held controls; damage holds
+    // it off for 10 s.
+    [Fact]
+    public void IntervalInterstitialLetsGoOfTheControls()
+    {
+        var runner = StartGame();
+        runner.Execute("hold ButtonForward");
+        runner.Execute("axis Horizontal 1");
+        runner.Execute("wait 55");
+        Player.Instance.GetAbility<Health>().ApplyDamage(null, "bite", 1f);
+        runner.Execute("wait 9");
+        Assert.Equal(1f, CrossPlatformInputManager.GetAxis("Horizontal"));
+        runner.Execute("wait 2");
+        Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
+        Assert.False(GameObject.Find("ButtonForward").GetComponent<ControlsButton>().active);
+    }
+
+    // A handler that throws (a task completed past the won level's last) is logged, as Unity's event system
+    // does, and the game goes on.
+    [Fact]
+    public void AThrowingHandlerIsLoggedAndTheGameGoesOn()
+    {
+        var runner = StartGame();
+        Taps(runner, "CheatsLeft", "CheatsRight");
+        runner.Execute("tap CheatsButton");
+        for (int i = 0; i < 3; i++) runner.Execute("tap CompleteTask");
+        Assert.Contains("Log \"EXCEPTION: ArgumentOutOfRangeException", runner.Show());
+        Assert.Contains("state: Game", runner.Execute("tap ButtonRestart"));
     }
 
     // J34: on a device slower than 29 frames a second, the first 10-second window raises the grade, saves

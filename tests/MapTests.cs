@@ -7,8 +7,8 @@ public class MapTests
 {
     static Runner StartGame() { return TestGame.InGame("MissionsMode", 1, "currentLevel", 1, "scores", 500); }
 
-    // J10: the map freezes the game and shows the marks; a second open is not on screen; pinch zooms and
-    // drag pans the map camera, which stays within the ground's corners; closing resumes.
+    // J10: the map freezes the game and shows the marks (the lair's fixed one too); a second open is not on
+    // screen; pinch zooms and drag pans the map camera, which stays within the ground's corners; closing resumes.
     [Fact]
     public void MapOpensZoomsPansWithinBoundsAndCloses()
     {
@@ -17,7 +17,7 @@ public class MapTests
         string show = runner.Show();
         Assert.Contains("state: Map  money: 500  timeScale: 0", show);
         Assert.Contains("Map: [ButtonCloseMap]  Icon<MarkPlayer>  Label \" - You\"  Icon<MarkHome>", show);
-        Assert.Contains("map: camera (0, 0) size 40  marks: MarkPlayer (0, 0), MarkHome (", show);
+        Assert.Contains("map: camera (0, 0) size 40  marks: MarkPlayer (0, 0), MarkBoss (0, 55), MarkHome (", show);
         Assert.Contains("MarkAlly (", show);
         Assert.Contains("MarkBoss (", show);
         Assert.StartsWith("no active button named 'ButtonMap'", runner.Execute("tap ButtonMap"));

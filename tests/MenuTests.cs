@@ -81,9 +81,8 @@ public class MenuTests
         runner.Execute("tap btnOptions");
         Assert.Contains("LicensesText \"Music: placeholder tracks, free licence.\"", runner.Show());
         var sound = Find<Slider>("SoundSlider");
-        sound.value = 0.6f;                                    // as dragging it would
-        Find<Slider>("MusicSlider").value = 0.4f;
-        runner.Execute("release SoundSlider");
+        runner.Execute("slide SoundSlider 0.6");
+        Assert.Contains("sound: 0.6  music: 0.4", runner.Execute("slide MusicSlider 0.4"));
         runner.Execute("tap SetControlType1");
         Assert.Equal(0.6f, PlayerPrefs.GetFloat("sound"));
         Assert.Equal(0.4f, PlayerPrefs.GetFloat("musicVolume"));

@@ -20,7 +20,7 @@ public class ShopTests
         runner.Execute("tap ButtonShop");
         string shop = runner.Show();
         Assert.Contains("state: Shop  money: 0  timeScale: 0", shop);
-        Assert.Contains("[TabModels]  Lock<Lock>  preview<SkinBrown>  [Skin]  Name \"Brown\"", shop);
+        Assert.Contains("[TabModels]  Lock<Lock>  [ButtonPrevSkin]  [ButtonNextSkin]  preview<SkinBrown>  [Skin]  Name \"Brown\"", shop);
         Assert.True(Object.FindObjectOfType<GridLayoutScaler>().layoutGroup.cellSize.x < 100f);
 
         Assert.Contains("Name \"Health\"  Price \"50\"  [UpgradeHealth]", runner.Execute("tap TabUpgrades"));
@@ -116,7 +116,7 @@ public class ShopTests
         Scenes.Ages = true;
         try
         {
-            var runner = StartGame();
+            var runner = TestGame.InGame("MissionsMode", 1);
             Assert.Contains("skin SkinBrown scale 0.6", runner.Show());
             Assert.Contains("stats: Health 50/50,", runner.Show());
             Assert.DoesNotContain(", Attack,", runner.Show());
@@ -127,8 +127,9 @@ public class ShopTests
             Assert.Contains("preview<SkinBrown scale 0.6>  AgeName \"Child\"  preview<SkinBrown scale 0.8>  AgeName \"Teen\"  AgePrice \"300\"  [ButtonBuyAge]", child);
 
             string teen = runner.Execute("tap ButtonBuyAge");
-            Assert.Contains("money: 0", teen);
-            Assert.Contains("AgeName \"Teen\"  preview<SkinBrown>  AgeName \"Adult\"  AgePrice \"600\"", teen);
+            // The child's mission task "Grow to teenager" counts and pays 25; the current age's preview is the teen.
+            Assert.Contains("money: 25", teen);
+            Assert.Contains("preview<SkinBrown scale 0.8>  AgeName \"Teen\"  preview<SkinBrown>  AgeName \"Adult\"  AgePrice \"600\"", teen);
             Assert.Contains("skin SkinBrown scale 0.8", teen);
             Assert.Contains("stats: Health 50/80,", teen);
             Assert.Contains(", Attack,", runner.Show());
