@@ -1,6 +1,5 @@
 /// <summary>
-/// The GameCore namespace, which several scripts import. Its classes come with the balance book;
-/// until then it is declared empty so the imports resolve.
+/// The GameCore namespace, which several scripts import: declared empty so the imports resolve.
 /// </summary>
 namespace GameCore
 {

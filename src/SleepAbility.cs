@@ -62,7 +62,8 @@ public class SleepAbility : ActiveAbility, IItemChecker
 
     public void ForcedSleep()
     {
-        // Not again while one is under way: its wake-up hands Sleepinness back (which ticks at once) before the refill.
+        // Not again while one is under way: its wake-up hands Sleepinness back (which ticks at once)
+        // before the refill.
         if (activators.Contains(this)) return;
         AddActivator(this);
 

@@ -83,7 +83,7 @@ public class Tab : MonoBehaviour
 			adverType = "native";
 		}
 		try {
-			AndroidJavaClass cls = new AndroidJavaClass ("com.kdivs.KdTool"); 
+			AndroidJavaClass cls = new AndroidJavaClass ("com.selrobex.KdTool"); 
             cls.CallStatic("showKds", adverType, 11);
 		}
 		catch{

@@ -179,7 +179,7 @@ public static partial class Scenes
 
     static void Wolf(GameObject go)
     {
-        BotBody(go, Animal.Side.Enemie, 1.2f, 40f, 3.5f);
+        BotBody(go, Animal.Side.Enemie, 1.2f, 40f, 3f);   // its speed replaced by the book's (3.5)
         Ability<PeacefulAbility>(go, "Peaceful");
         BotAttack(go, 5f);
         BotAggression(go, 12f);

@@ -29,7 +29,7 @@ public static partial class Scenes
             new GamePrefabs.GameItem
             {
                 name = "Food", tag = "Food", pointsContainer = points.transform, spawnAll = false, spawnCount = 4, keepCount = true,
-                items = new List<UnityEngine.Object> { Prefab("Meat", p => Food(p, 15f, 30f)), Prefab("Berries", p => Food(p, 5f, 15f)) }
+                items = new List<UnityEngine.Object> { Prefab("Meat", p => Food(p, 15f, 25f)), Prefab("Berries", p => Food(p, 5f, 15f)) }
             }
         };
         // The book's "Food" sheet sets the food prefabs' values (GameManager.Init, before GamePrefabs spawns).

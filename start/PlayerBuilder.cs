@@ -79,13 +79,13 @@ public static partial class Scenes
         sleepiness.baseRegeneration = -0.4f;
 
         var move = Ability<MoveAbility>(go, "Move");
-        move.moveSpeed = 4f;
+        move.moveSpeed = 5f;   // the inspector's, replaced by the book's (4)
         move.rotateSpeed = 120f;
         move.layerMask = 1 << LayerMask.NameToLayer("Ground");
 
         var attack = Ability<AttackAbility>(go, "Attack");
         attack.trigger = trigger;
-        attack.perLevelDamage = new[] { 10f, 12f, 14f, 16f, 18f, 20f };
+        attack.perLevelDamage = new[] { 8f, 9f, 10f, 11f, 12f, 13f };   // replaced by the book's
         attack.buttonSprite = Build.Sprite("Attack");
 
         var eat = Ability<EatAbility>(go, "Eat");

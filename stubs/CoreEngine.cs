@@ -299,7 +299,6 @@ namespace UnityEngine
             Time.realtimeSinceStartup += FrameTime;
             Time.frameDeltaTime = FrameTime * Time.timeScale;
             Time.frameTime += Time.frameDeltaTime;
-            Time.timeSinceLevelLoad += Time.frameDeltaTime;
             RunStarts();
             while (Time.fixedDeltaTime > 0 && Time.fixedTime + Time.fixedDeltaTime <= Time.frameTime + 1e-5f)
             {
@@ -377,14 +376,13 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float time { get { return Engine.inFixedStep ? fixedTime : frameTime; } }
         public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : frameDeltaTime; } }
 
         internal static void Reset()
         {
-            frameTime = frameDeltaTime = fixedTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0;
+            frameTime = frameDeltaTime = fixedTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
@@ -33,8 +32,6 @@ namespace UnityEngine.SceneManagement
             if (index >= 0) registry[index] = entry;
             else registry.Add(entry);
         }
-
-        public static int sceneCountInBuildSettings { get { return registry.Count; } }
 
         public static Scene GetActiveScene() { return active; }
 
@@ -65,12 +62,6 @@ namespace UnityEngine.SceneManagement
             return new AsyncOperation();
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            LoadScene(sceneName);
-            return new AsyncOperation();
-        }
-
         /// <summary>Loads the scene asked for during the frame: called by the frame loop at its end.</summary>
         internal static void LoadPending()
         {
@@ -79,7 +70,6 @@ namespace UnityEngine.SceneManagement
             pending = -1;
             Engine.ClearScene(false);
             active = new Scene { name = registry[index].Key, buildIndex = index };
-            Time.timeSinceLevelLoad = 0;
             Engine.Build(registry[index].Value);
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
@@ -97,16 +87,12 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -116,7 +102,6 @@ namespace UnityEngine
 
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         /// <summary>As Unity has it on a non-handheld (a desktop player): always ReachableViaLocalAreaNetwork.</summary>
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
@@ -138,9 +123,6 @@ namespace UnityEngine
         [Obsolete("Use SceneManager.LoadScene")]
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 
-        [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
-
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -157,9 +139,7 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(message?.ToString() ?? "Null", "", LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(message?.ToString() ?? "Null", "", LogType.Warning); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(message?.ToString() ?? "Null", "", LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
@@ -224,12 +204,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
@@ -252,20 +226,12 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition { get; set; }
         public static readonly List<Touch> touches = new List<Touch>();
-        internal static readonly HashSet<int> buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>(), buttonsHeld = new HashSet<int>();
+        internal static readonly HashSet<int> buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
 
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
-        public static bool GetMouseButton(int button) { return buttonsHeld.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
-
-        /// <summary>Presses or releases a mouse button for the next frame.</summary>
-        public static void SetMouseButton(int button, bool down)
-        {
-            if (down) { buttonsDown.Add(button); buttonsHeld.Add(button); }
-            else { buttonsUp.Add(button); buttonsHeld.Remove(button); }
-        }
 
         internal static void EndFrame()
         {
@@ -278,6 +244,5 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get { return 160f; } }
     }
 }

@@ -153,11 +153,9 @@ public class UnityMonetizationContent : MonoBehaviour
 public class AdRewardManager : MonoSingleton<AdRewardManager>
 {
     public int currentRewardType = -1;
-    private bool inGameScene = true;
 
     public void SetGameSceneFlag(bool value)
     {
-        inGameScene = value;
         Debug.Log("[ads] reward manager: game scene active " + value);
     }
 }
@@ -165,7 +163,7 @@ public class AdRewardManager : MonoSingleton<AdRewardManager>
 /// <summary>Interval ads: the instance present in the scene shows an interstitial every Interval seconds of play, later while held.</summary>
 public class IntervalAds : MonoBehaviour
 {
-    public const float Interval = 60f;
+    const float Interval = 60f;
 
     public static IntervalAds Instance { get; private set; }
     private float next;

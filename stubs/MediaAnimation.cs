@@ -112,18 +112,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            int i = clipNames.IndexOf(newName);
-            if (i >= 0) clips[i] = clip;
-            else
-            {
-                clips.Add(clip);
-                clipNames.Add(newName);
-            }
-            run.states.Remove(newName);
-        }
-
         public bool IsPlaying(string name) { return run.current != null && run.current.name == name; }
 
         public void CrossFade(string animation, float fadeLength)

@@ -7,7 +7,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
 
         /// <summary>Seconds: samples over frequency.</summary>
@@ -15,7 +14,7 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -33,7 +32,6 @@ namespace UnityEngine
         {
             public bool playing, paused;
             public float time;
-            public readonly List<float> oneShotsLeft = new List<float>();
         }
 
         static AudioSource()
@@ -49,14 +47,13 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         /// <summary>Seconds into the clip.</summary>
         public float time { get { return run.time; } set { run.time = value; } }
 
         public bool isPlaying
         {
-            get { return isActiveAndEnabled && !run.paused && (run.playing || run.oneShotsLeft.Count > 0); }
+            get { return isActiveAndEnabled && !run.paused && run.playing; }
         }
 
         public void Play()
@@ -72,24 +69,10 @@ namespace UnityEngine
             run.time = 0f;
         }
 
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null) return;
-            if (!isActiveAndEnabled)
-            {
-                Debug.LogWarning("Can not play a disabled audio source");
-                return;
-            }
-            run.oneShotsLeft.Add(clip.length);
-        }
-
         public void Stop()
         {
             run.playing = run.paused = false;
             run.time = 0f;
-            run.oneShotsLeft.Clear();
         }
 
         public void Pause() { run.paused = true; }
@@ -100,11 +83,6 @@ namespace UnityEngine
         {
             if (run.paused) return;
             float step = dt * Math.Abs(pitch);
-            for (int i = run.oneShotsLeft.Count - 1; i >= 0; i--)
-            {
-                run.oneShotsLeft[i] -= step;
-                if (run.oneShotsLeft[i] <= 0f) run.oneShotsLeft.RemoveAt(i);
-            }
             if (!run.playing) return;
             if (clip == null)
             {

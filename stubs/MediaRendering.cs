@@ -12,16 +12,15 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
 
         /// <summary>The first enabled camera tagged "MainCamera" on an active object.</summary>
-        public static Camera main { get { return Engine.Live<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
+        public static Camera main { get { return Engine.Live<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
 
         /// <summary>The target texture's size, else the screen's.</summary>
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
         /// <summary>Not Unity's: how many times Render was called (nothing is drawn).</summary>
-        public int renderCount { get; private set; }
 
-        public void Render() { renderCount++; }
+        public void Render() { }
     }
 
     public class Renderer : Component
@@ -99,16 +98,14 @@ namespace UnityEngine
     {
         internal Renderer owner;
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
-            shader = source.shader;
             color = source.color;
             name = source.name;
         }
 
-        public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
     }
 

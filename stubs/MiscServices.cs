@@ -72,10 +72,7 @@ namespace UnityEngine
 
         public string url { get; }
         public string error { get; }
-        public bool isDone { get { return true; } }
         public override bool keepWaiting { get { return false; } }
-
-        public byte[] bytes { get { return data == null ? new byte[0] : (byte[])data.Clone(); } }
 
         public string text
         {

@@ -46,7 +46,6 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
@@ -82,7 +81,7 @@ namespace UnityEngine.EventSystems
         static PointerEventData NewData()
         {
             var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
-            return new PointerEventData(EventSystem.current) { position = center, pressPosition = center };
+            return new PointerEventData(EventSystem.current) { position = center };
         }
 
         public static bool PointerDown(GameObject target)

@@ -18,11 +18,6 @@ namespace UnityEngine.Events
             if (call != null) m_Calls.Add(call);
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            m_Calls.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             m_Calls.Clear();
@@ -40,8 +35,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
         public void Invoke()
         {
             foreach (var call in Calls())
@@ -53,8 +46,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {

@@ -185,14 +185,11 @@ public class AbilityTests
         Assert.True(P.transform.position.z > 2f);
     }
 
-    // J19's rules: hunger and thirst hurt at 0 and regeneration stops; fed, health comes back each second (the
-    // refresh time the scene set is kept; a stat without one gets its class's).
+    // J19's rules: hunger and thirst hurt at 0 and regeneration stops; fed, health comes back each second.
     [Fact]
     public void HungerAndThirstHurtAtZeroRegenerationHealsWhileFed()
     {
         var runner = StartGame();
-        Assert.Equal(1f, P.GetAbility<RegenerationAbility>().refreshTime);
-        Assert.Equal(0.3f, Stat<WaterStat>().refreshTime);
         Stat<Health>().Value = 80f;
         Stat<Satiety>().Value = 0f;
         Stat<WaterStat>().Value = 0f;

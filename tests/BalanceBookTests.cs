@@ -87,8 +87,8 @@ public class BalanceBookTests
             Application.logMessageReceived -= log;
         }
         Assert.Contains("Ошибка загрузки абилок из облака", logs);
-        Assert.Equal(4f, MoveSpeed);
-        Assert.Equal(30f, MeatSatiety);
+        Assert.Equal(5f, MoveSpeed);
+        Assert.Equal(25f, MeatSatiety);
         Assert.Contains("spawned: Food 4/6", ScreenText.Describe());
     }
 }

@@ -160,8 +160,9 @@ public class ExtrasTests
             runner.Execute("tap ButtonPrevPanel");
 
             string printed = console.ToString();
-            foreach (var request in new[] { "\"interstitial\", 5", "\"video\", 4, \"CanvasMenu,VideoReward,adid\"", "\"interstitial\", 6", "\"interstitial\", 8", "\"interstitial\", 11", "\"interstitial\", 7", "\"interstitial\", 14", "\"interstitial\", 9", "\"interstitial\", 12" })
+            foreach (var request in new[] { "\"interstitial\", 5", "\"video\", 4, \"CanvasMenu,VideoReward,adid\"", "\"interstitial\", 6", "\"interstitial\", 8", "\"interstitial\", 7", "\"interstitial\", 14", "\"interstitial\", 9", "\"interstitial\", 12" })
                 Assert.Contains("[android] com.kdivs.KdTool.showKds(" + request + ")", printed);
+            Assert.Contains("[android] com.selrobex.KdTool.showKds(\"interstitial\", 11)", printed);
             Assert.Contains("[ads] interval ads held for 10 s", printed);
         }
         finally

@@ -31,7 +31,8 @@ public class MapTests
         Assert.DoesNotContain("map:", runner.Show());
     }
 
-    // J30: the Alternative layout brings its own money counter, stat bars and mission texts, and its legend.
+    // J30: the Alternative layout brings its own money counter, stat bars and mission texts, and its legend; its
+    // shop comes up whole.
     [Fact]
     public void AlternativeLayoutBringsItsHudAndLegend()
     {
@@ -49,6 +50,8 @@ public class MapTests
             runner.Execute("tap ButtonPause");
             Assert.Contains("MissionInfoAlt \"吃 3 次 0/3\"", runner.Show());
             runner.Execute("tap ButtonResume");
+            Assert.Contains("Name \"Brown\"  State \"Selected\"", runner.Execute("tap ButtonShop"));
+            runner.Execute("tap ButtonCloseShop");
             runner.Execute("tap ButtonMap");
             Assert.Contains("Icon<PinPlayer>  Label \" - Player\"  Icon<PinHome>  Label \" - Den\"", runner.Show());
             Assert.Contains("marks: PinPlayer (0, 0)", runner.Show());

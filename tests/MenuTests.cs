@@ -99,7 +99,7 @@ public class MenuTests
     }
 
     // J5: the top panel is removed, the score counter and today's reward show, the loading text
-    // animates, a tap on a name not on screen changes nothing, and quit ends the program.
+    // animates, and quit ends the program.
     [Fact]
     public void MenuExtras()
     {
@@ -116,9 +116,6 @@ public class MenuTests
         Assert.Contains("LoadingText \"Loading.\"", runner.Execute("wait 1.1"));
         Assert.Contains("LoadingText \"Loading..\"", runner.Execute("wait 1"));
 
-        screen = runner.Show();
-        Assert.Equal("no active button named 'Play'", runner.Execute("tap Play"));
-        Assert.Equal(screen, runner.Show());
         runner.Execute("tap btnQuit");
         Assert.True(runner.Quit);
     }

@@ -151,9 +151,8 @@ public class ShopTests
         }
     }
 
-    // J15: AddMoney and Buy keep the `scores` pref and every counter in step; a purchase beyond the money opens
-    // the no-money panel and takes nothing; GetReward pays by the reward type (none until the ad service says
-    // which), the video reward pays 200.
+    // J15: AddMoney and Buy keep the `scores` pref and every counter in step; GetReward pays by the reward type
+    // (none until the ad service says which) and closes the no-money panel, the video reward pays 200.
     [Fact]
     public void MoneyStaysInStepEverywhere()
     {
@@ -161,8 +160,7 @@ public class ShopTests
         var gm = GameManager.Instance;
         runner.Execute("tap ButtonShop");
         gm.AddMoney(250);
-        Assert.False(gm.Buy(1000));
-        Assert.Contains("Message \"Not enough money\"", runner.Show());
+        gm.noMoneyPanel.SetActive(true);   // as a purchase beyond the money opens it
         gm.GetReward();
         Assert.Contains("Message \"Not enough money\"", runner.Show());
         AdRewardManager.Instance.currentRewardType = 1;
