@@ -23,7 +23,8 @@ public class BreakAbility : Ability
         base.OnActivate();
         if (breakOnAttack && attackAbility != null)
         {
-            // Reactivation runs this twice (from OnEnable and from ChangeState): off first, so one handler stays.
+            // Reactivation runs this twice (from OnEnable and from ChangeState): off first, so one
+            // handler stays.
             attackAbility.Attack -= OnAttack;
             attackAbility.Attack += OnAttack;
         }

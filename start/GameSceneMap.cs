@@ -27,7 +27,7 @@ public static partial class Scenes
     /// <summary>
     /// Classic is the HUD that BuildGameHud made; Alternative has its own money counter, a row of stat
     /// bars and mission texts. The chosen layout's parts are switched on and the stats point at its bars.
-    /// The shop's money counter (after the HUD's in UIController's list) counts in both and is switched by neither.
+    /// The shop's money counter (after the HUD's in UIController's list) counts in both, switched by neither.
     /// </summary>
     static void BuildLayouts(UIController ui, Player player, Transform game, Transform pause)
     {

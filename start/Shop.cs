@@ -98,8 +98,8 @@ public static partial class Scenes
         skins.mainShop = true;
         skins.customizeName = typeof(CustomizeMaterialAbility).FullName;
         skins.skins = new[] { new Skin(), new Skin(), new Skin() };
-        // ShopController lends its mannequin to the current age's preview, so it (and the copies SkinsShop
-        // makes beside it) stays on whatever tab is open.
+        // ShopController lends this item's mannequin to the current age's preview, so the item (and the copies
+        // SkinsShop makes beside it) stays on whatever tab is open.
         var item = Item<SkinShopItem>("Skin", ctrl.transform);
         item.gameObject.AddComponent<Button>().onClick.AddListener(item.Select);
         item.shop = skins;
