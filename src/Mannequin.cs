@@ -91,7 +91,7 @@ public class Mannequin : Animal {
             r.gameObject.layer = LayerMask.NameToLayer("Shop");
         }
 
-        var canvas = transform.root.GetComponentInChildren<Canvas>() ?? FindObjectOfType<CanvasScaler>().GetComponent<Canvas>();
+        var canvas = transform.root.GetComponentInChildren<Canvas>();
         var cs = canvas.GetComponent<CanvasScaler>();
 
         // Converts reference units to screen pixels, e.g. a 1080 pixel canvas at reference 540

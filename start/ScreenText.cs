@@ -17,8 +17,10 @@ public static class ScreenText
         sb.Append("scene: " + SceneManager.GetActiveScene().name);
         if (gm != null) sb.Append("  state: " + gm.state + "  money: " + gm.scores);
         sb.Append("  timeScale: " + Number(Time.timeScale) + "  sound: " + Number(SoundManager.globalSoundsVolume) + "  music: " + Number(SoundManager.globalMusicVolume));
-        foreach (var canvas in Engine.Live<Canvas>().ToList())
-            foreach (Transform panel in canvas.transform)
+        // A nested canvas shows within its panel; a canvas that is itself a button (the Alternative shop's skin
+        // copies) is one panel.
+        foreach (var canvas in Engine.Live<Canvas>().Where(c => c.transform.parent == null).ToList())
+            foreach (Transform panel in canvas.GetComponent<Button>() != null ? new[] { canvas.transform } : canvas.transform.Cast<Transform>().ToArray())
             {
                 if (!panel.gameObject.activeInHierarchy) continue;
                 var items = new List<string>();

@@ -107,6 +107,8 @@ public static partial class Scenes
         item.priceText = Build.Text("Price", item.transform);
         item.stateText = Build.Text("State", item.transform);
         item.descriptionText = Build.Text("Description", item.transform);
+        // Its own canvas: the Alternative layout's copies stand at the scene's root, where Mannequin looks for one.
+        item.gameObject.AddComponent<Canvas>().gameObject.AddComponent<CanvasScaler>();
         skins.templateSkin = item;
         Build.Button("ButtonPrevSkin", skins.transform, () => skins.ChangeSkin(-1));
         Build.Button("ButtonNextSkin", skins.transform, () => skins.ChangeSkin(1));
