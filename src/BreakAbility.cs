@@ -74,7 +74,7 @@ public class BreakAbility : Ability
 
     public override void AnimalOnControllerColliderHit(ControllerColliderHit hit)
     {
-        if (longJump.active)
+        if (longJump && longJump.active)
         {
             var breakeable = hit.gameObject.GetComponent<Breakeable>();
             if (breakeable != null)

@@ -16,13 +16,13 @@ public class ChangeMoveTypeAbility : PassiveAbility
     List<BaseMoveAbility> moves;
 
     /// <summary>
-    /// Calls base.AbilityStart from the awake hook.
+    /// Finds the path finder and the moves, then runs the base awake hook.
     /// </summary>
     public override void AbilityAwake()
     {
         pathFind = GetAbility<PathFindAbility>();
         moves = GetAbilities<BaseMoveAbility>();
-        base.AbilityStart();
+        base.AbilityAwake();
     }
 
     public override void Act()

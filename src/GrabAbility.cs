@@ -221,6 +221,11 @@ public class GrabAbility : ActiveAbility, IItemChecker
             Destroy(food);
             DestroyManager.Destroy(v, 0, false);
         }
+        else
+        {
+            // Let go of (or gone) during the wait: there is nothing to swap for a bag.
+            yield break;
+        }
 
         Food g = Instantiate(FoodBag, animal.transform.position, Quaternion.identity).GetComponent<Food>();
         g.isBag = true;

@@ -58,8 +58,9 @@ public class LongJumpAbility : PassiveAbility
     {
         if (playerAbility && jumpButton)
         {
-            // For the player only: the button is usable while endurance covers enduranceCost.
-            var active = endurance.Value >= enduranceCost;
+            // For the player only: the button is usable while endurance covers enduranceCost (always
+            // without Endurance).
+            var active = endurance == null || endurance.Value >= enduranceCost;
             jumpButton.interactable = active;
             if (buttonCd)
             {
@@ -195,8 +196,7 @@ public class LongJumpAbility : PassiveAbility
 
     private void JumpAct()
     {
-        // When endurance falls short, this step does nothing at all, including the maxJumpTime
-        // check.
+        // When endurance falls short, the jump ends.
         if (endurance == null || endurance.Value >= (fatique ? fatique.currentFatigue * refreshTime : enduranceCost))
         {
             if (endurance != null)
@@ -219,6 +219,10 @@ public class LongJumpAbility : PassiveAbility
             {
                 AddDeactivator(this);
             }
+        }
+        else
+        {
+            AddDeactivator(this);
         }
     }
 }

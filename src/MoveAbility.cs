@@ -112,6 +112,8 @@ public class MoveAbility : BaseMoveAbility
 		// Speed follows the flattened facing, not moveDirection, so x only turns the body and
 		// never strafes.
 		totalVelocity = animal.animalTransform.forward.XZ().normalized * moveDirection.z * moveSpeed * speedMultiplier;
+		// Takes this step's contacts with other animals (the list is cleared for the next step).
+		trimmedVelocity = CheckContactedAnimals();
 		if (animal.cc != null)
 		{
 			animal.cc.Move(totalVelocity * refreshTime);

@@ -215,8 +215,10 @@ public class WallMoveAbility : BaseMoveAbility
     // процесс отлипания
     IEnumerator FallCoroutine()
     {
-        // buttonFall is used here without a null check, unlike in LerpRotate.
-        buttonFall.SetActive(false);
+        if (buttonFall != null)
+        {
+            buttonFall.SetActive(false);
+        }
         falling = true;
         // A small lift clears the surface so the collision that ends the fall does not fire at
         // once.

@@ -78,8 +78,8 @@ public class AbilityTests
         Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Vertical"));
     }
 
-    // J17: the long jump flies forward with Move held off, then lands; without the endurance for it, its button
-    // is off and the player stays put.
+    // J17: the long jump flies forward with Move held off, then lands (or comes down when endurance runs out in the
+    // air); without the endurance for it, its button is off and the player stays put.
     [Fact]
     public void LongJumpLeavesTheGroundAndLands()
     {
@@ -99,6 +99,15 @@ public class AbilityTests
         Assert.InRange(P.transform.position.y, 0f, 0.01f);
         Assert.InRange(P.transform.position.z, 4f, 8f);
         Assert.StartsWith("abilities: Move,", Line(runner, "abilities:"));
+
+        // Endurance gone in the air: the jump ends there and the player comes down.
+        runner.Execute("tap ButtonLongJump");
+        runner.Execute("wait 0.2");
+        Stat<Endurance>().Value = 0f;
+        runner.Execute("wait 0.1");
+        Assert.StartsWith("abilities: Move,", Line(runner, "abilities:"));
+        runner.Execute("wait 1");
+        Assert.True(P.transform.position.y < 0.01f);
     }
 
     // J17 (the rigidbody variant): the jump costs 10 endurance, throws the body up and gravity brings it down.

@@ -92,7 +92,8 @@ public class BotTests
     }
 
     // J22: fly up and land near the ground (the land button shows only there), surf the lake and dive (the dive
-    // button shows only in water), swim out back to walking, crawl up the wall, fall off and walk again.
+    // button shows only in water), swim out back to walking, crawl up the wall, fall off and walk again, and walk
+    // again from a flight begun in a long jump.
     [Fact]
     public void FlySwimCrawlAndWalk()
     {
@@ -133,6 +134,12 @@ public class BotTests
         runner.Execute("wait 1");
         Assert.True(player.position.y < 0.01f);
         Assert.Contains("move: Move", runner.Execute("tap ButtonWalk"));
+
+        // Flying off in a long jump (which holds Move off), then back to walking: the flight ends at once.
+        runner.Execute("tap ButtonLongJump");
+        Assert.Contains("move: Fly", runner.Execute("tap ButtonFly"));
+        Assert.Contains("move: Move", runner.Execute("tap ButtonWalk"));
+        Assert.DoesNotContain(" Fly,", Wild.Line(runner, "abilities:"));
     }
 
     // J23: no one to recruit out of reach; a female of the player's side joins (the prefs keep the pack), a second

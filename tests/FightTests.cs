@@ -80,7 +80,7 @@ public class FightTests
     }
 
     // J20: with nothing in reach there is nothing to grab; a killed deer is food (PredatorAbility), carried off
-    // (the carried food turns into a bag), dropped on the ground and eaten there.
+    // (the carried food turns into a bag unless let go of first), dropped on the ground and eaten there.
     [Fact]
     public void CorpseIsCarriedAsABagAndEaten()
     {
@@ -96,6 +96,13 @@ public class FightTests
         }
         Assert.Contains("Deer Enemie 0/30", Wild.Line(runner, "bots:"));
         Assert.Contains("[ButtonEat]", runner.Show());
+        Assert.Contains("mouth: Deer", runner.Execute("tap ButtonGrab"));
+        // Let go of before the bag is made: no bag comes instead.
+        runner.Execute("wait 1");
+        Assert.Contains("mouth: -", runner.Execute("tap ButtonGrab"));
+        runner.Execute("wait 3");
+        Assert.Contains("mouth: -", runner.Show());
+        Assert.True(GameObject.Find("FoodBag(Clone)") == null);
         Assert.Contains("mouth: Deer", runner.Execute("tap ButtonGrab"));
         runner.Execute("wait 3.5");
         Assert.Contains("mouth: FoodBag", runner.Show());
