@@ -78,7 +78,7 @@ public abstract class ActiveAbility : Ability
 	protected override void OnActivate()
 	{
 		base.OnActivate();
-		if (animal == Player.Instance)
+		if (animal == Player.Instance && button != null)
 		{
 			if (changeInteractableValue)
 			{
@@ -98,8 +98,7 @@ public abstract class ActiveAbility : Ability
 		{
 			return;
 		}
-		// Only the deactivate path tolerates a missing button; OnActivate dereferences it for the
-		// player without a check.
+		// A missing button is logged here; OnActivate skips it.
 		if (button != null)
 		{
 			if (changeInteractableValue)

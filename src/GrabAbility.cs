@@ -182,7 +182,8 @@ public class GrabAbility : ActiveAbility, IItemChecker
                 if (playerAbility)
                 {
                     buttonImage.sprite = releaseSprite;
-                    animal.GetAbility<EatAbility>().CheckItem(foodInMouth.gameObject);
+                    if (eatAbility)
+                        eatAbility.CheckItem(foodInMouth.gameObject);
                 }
                 AddActivator(foodInMouth);
                 foodInMouth.Destroyed += OnDestroyFood;

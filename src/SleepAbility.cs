@@ -37,7 +37,9 @@ public class SleepAbility : ActiveAbility, IItemChecker
         base.Act();
 
         // Sleeping by choice restores 10000, which fills wakefulness; only forced sleep uses the
-        // smaller forcedSleepRegen.
+        // smaller forcedSleepRegen. It holds itself as an activator while it runs, as a forced sleep
+        // does, so no forced sleep starts over it.
+        AddActivator(this);
         StartCoroutine(SleepCoroutine(10000f));
     }
 
