@@ -81,6 +81,10 @@ public class GameFlowTests
         Assert.Equal(0, PlayerPrefs.GetInt("Mission_Mission1_taskProgress"));
         Assert.True(player == null && Player.Instance != null);
         Assert.Contains("state: Game  money: 0  timeScale: 1", runner.Show());
+        // Only the new manager hears the game's hooks: the win-level hook completes one task.
+        GameEvents.OnWinLevel();
+        Assert.Contains("state: Game", runner.Show());
+        Assert.Equal(1, PlayerPrefs.GetInt("Mission_Mission1_currentTask"));
 
         runner.Execute("tap ButtonPause");
         runner.Execute("tap ButtonMainMenu");

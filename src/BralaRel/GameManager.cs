@@ -727,8 +727,11 @@ namespace BralaRel
 
         void OnDestroy()
         {
-            // Unsubscribes so the static ad load event does not call a destroyed manager.
+            // Unsubscribes so the static ad load event and game events do not call a destroyed manager.
             UnityMonetizationContent.RemoveOnLoadListener(OnAdsLoaded);
+            GameEvents.OnWinLevel -= CompleteTask;
+            GameEvents.OnAddMoney -= AddMoney;
+            GameEvents.OnClearPrefs -= ClearPlayerPrefs;
         }
 
         void Init()
