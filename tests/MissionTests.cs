@@ -92,7 +92,7 @@ public class MissionTests
         Assert.Contains("MissionInfo \"" + mission.tasks[1].name, runner.Show());
     }
 
-    // Stars: under 200 points 1, from 200 2, from 300 3; the level keeps its best.
+    // Stars: under 200 points 1, from 200 2, from 300 3; the points join the money; the level keeps its best.
     [Fact]
     public void WinStarsFollowTheLevelScoreAndKeepTheBest()
     {
@@ -100,6 +100,7 @@ public class MissionTests
         var gm = GameManager.Instance;
         gm.ScoresOnCurrentLevel = 250;
         gm.Win();
+        Assert.Contains("state: Win  money: 250", runner.Show());
         Assert.Contains("Win: Star1<StarOn>  Star2<StarOn>  Star3<StarOff>", runner.Show());
         Assert.Equal(2, PlayerPrefs.GetInt("levelStars2"));
         gm.ScoresOnCurrentLevel = 199;

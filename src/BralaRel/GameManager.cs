@@ -453,7 +453,7 @@ namespace BralaRel
             int _stars = 0;
 
             // The level's score is added to the saved total before the win screen opens.
-            PlayerPrefs.SetInt("scores", PlayerPrefs.GetInt("scores") + ScoresOnCurrentLevel);
+            AddMoney(ScoresOnCurrentLevel);
             SetGameState(GameState.Win);
 
             // Star thresholds: 300 or more gives 3 stars, 200 to 299 gives 2, and anything lower
