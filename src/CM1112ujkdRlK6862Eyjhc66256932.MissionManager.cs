@@ -35,6 +35,8 @@ public class MissionManager : MonoBehaviour
             currentLevel = age.selected;
             age.Grew += OnGrow;
         }
+        if (currentLevel >= levels.Length)
+            currentLevel = 0;
         for (int i = 0; i < levels.Length; i++)
         {
             levels[i].Initialize();

@@ -73,7 +73,7 @@ public class MissionTests
     }
 
     // The last level chains on to mission 0, whose task shows at once; its tasks are made up one after
-    // another, a type done once asking for more the next time.
+    // another, a type done once asking for more the next time. A saved level past the last starts it too.
     [Fact]
     public void LastMissionChainsToMadeUpTasks()
     {
@@ -90,6 +90,11 @@ public class MissionTests
         Assert.Equal(2, mission.tasks.Count);
         Assert.Equal(2, PlayerPrefs.GetInt("difficulty" + task.type));
         Assert.Contains("MissionInfo \"" + mission.tasks[1].name, runner.Show());
+
+        PlayerPrefs.SetInt("currentLevel", Scenes.LevelCount + 1);
+        SceneManager.LoadScene("game");
+        Engine.Run(0.2f);
+        Assert.Equal("Mission0", MissionManager.Instance.currentMission.name);
     }
 
     // Stars: under 200 points 1, from 200 2, from 300 3; the points join the money; the level keeps its best.
