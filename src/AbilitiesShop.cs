@@ -149,8 +149,10 @@ public class AbilitiesShop : ShopPanel
             {
                 buyableAbility.bought =
                     PlayerPrefs.GetInt(AbilityName(buyableAbility, selectedSkin) + "_bought") != 0;
-                // An ability that was not bought gets this shop added as a deactivator.
+                // An ability that was not bought gets this shop added as a deactivator; a bought
+                // one (the skin switched to may own it) has it removed.
                 if (!buyableAbility.bought) buyableAbility.ability.AddDeactivator(this);
+                else buyableAbility.ability.RemoveDeactivator(this);
             }
             catch (System.Exception e)
             {
