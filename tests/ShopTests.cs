@@ -108,7 +108,8 @@ public class ShopTests
     }
 
     // J14 (the ages variant): the next age is bought and grows the player (scale, the child's attack back), the
-    // previews move on, the mission and the menu's level pick follow the age; an age too dear changes nothing.
+    // previews move on, the mission, its won stars and the menu's level pick follow the age; an age too dear
+    // changes nothing.
     [Fact]
     public void AgesAreBoughtAndGrowThePlayer()
     {
@@ -137,6 +138,10 @@ public class ShopTests
             Assert.Equal(1, Pref("Customizable_AgeAbility_selected"));
             Assert.Contains("Message \"Not enough money\"", runner.Execute("tap ButtonBuyAge"));
             Assert.Equal(1, Pref("Customizable_AgeAbility_selected"));
+            Mission.Progress(TaskType.Eat, 3);
+            Mission.Progress(TaskType.KillPeacefulAnimal, 3);
+            Mission.Progress(TaskType.GrowUp, 1);
+            Assert.Equal(1, Pref("levelStars1"));
 
             SceneManager.LoadScene("menu");
             Engine.Run(0.2f);

@@ -252,7 +252,6 @@ namespace BralaRel
             {
                 PlayerPrefs.SetInt("currentLevel", PlayerPrefs.GetInt("currentLevel") + 1);
             }
-            PlayerPrefs.SetInt("levelCurrent", PlayerPrefs.GetInt("currentLevel"));
 
             SceneManager.LoadScene("game");
         }
@@ -486,9 +485,9 @@ namespace BralaRel
             }
 
             //save this result
-            if (PlayerPrefs.GetInt("levelStars" + PlayerPrefs.GetInt("levelCurrent")) < _stars)
+            if (PlayerPrefs.GetInt("levelStars" + PlayerPrefs.GetInt("currentLevel")) < _stars)
             {
-                PlayerPrefs.SetInt("levelStars" + PlayerPrefs.GetInt("levelCurrent"), _stars);
+                PlayerPrefs.SetInt("levelStars" + PlayerPrefs.GetInt("currentLevel"), _stars);
             }
         }
 
