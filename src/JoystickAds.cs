@@ -36,6 +36,16 @@ public class JoystickAds : MonoBehaviour
 
 	}
 
+	void OnDestroy()
+	{
+		Advertising.Interstitial.OnImpression -= SetAxisToZero;
+		Advertising.RewardedVideo.OnImpression -= SetAxisToZero;
+
+		Advertising.Interstitial.OnFinished -= SetAxisToZero;
+		Advertising.RewardedVideo.OnClosed -= SetAxisToZero;
+		Advertising.RewardedVideo.OnSuccess -= SetAxisToZero;
+	}
+
 	//Обнуление оси по рекламе независимо
 	private void SetAxisToZero()
 	{
