@@ -731,6 +731,9 @@ namespace BralaRel
             GameEvents.OnWinLevel -= CompleteTask;
             GameEvents.OnAddMoney -= AddMoney;
             GameEvents.OnClearPrefs -= ClearPlayerPrefs;
+            // The textures made for the menu backdrop go with the manager.
+            Destroy(mainScreenRenderTexture);
+            if (tempTexture2D != null) Destroy(tempTexture2D);
         }
 
         void Init()
@@ -926,6 +929,7 @@ namespace BralaRel
                 {
                     cameraMain.targetTexture = mainScreenRenderTexture;
                     cameraMain.Render();
+                    if (tempTexture2D != null) Destroy(tempTexture2D);
                     tempTexture2D = RTImage(cameraMain);
                     cameraMain.targetTexture = null;
                     backgroundCamImage.texture = mainScreenRenderTexture;
