@@ -544,7 +544,7 @@ namespace BralaRel
 
         public void SetAngryAnimal(bool isAngryAnimal)
         {
-            this.isAngryAnimal = isAngryAnimal;
+            settings.isAngryAnimal = isAngryAnimal;
         }
 
         [SerializeField, Header("Game Parameters")]
