@@ -35,8 +35,8 @@ namespace BralaRel
 		{
 			if (counterType == CounterType.Score)
 			{
-				// Both branches read the score from GameManager.
-				text.text = !isGame ? gm.scores.ToString() : gm.scores.ToString();
+				// Without a GameManager the saved score is shown.
+				text.text = !isGame ? PlayerPrefs.GetInt("scores").ToString() : gm.scores.ToString();
 			}
 			else if (counterType == CounterType.Crystals)
 			{
