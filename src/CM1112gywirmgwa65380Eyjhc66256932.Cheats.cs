@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class Cheats : MonoBehaviour
 {
     private static Cheats instance;
-    static List<Log> log;
+    static List<Log> log = new List<Log>();
 
     public bool collectLogs;
     public GameObject[] logPanels;
