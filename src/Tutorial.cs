@@ -25,6 +25,7 @@ public class Tutorial : MonoBehaviour {
 	}
 
 	void OnValidate() {
+		if (panels.Length == 0) return;
 		currentPanel = Mathf.Clamp (currentPanel, 0, panels.Length-1);
 		UpdatePanels ();
 	}
