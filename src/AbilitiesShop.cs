@@ -31,6 +31,7 @@ public class AbilitiesShop : ShopPanel
         if (!initialized) return;
 
         SkinsShop skinsShop = SkinsShop.Instance;
+        if (skinsShop == null) skinsShop = ShopController.Instance.skinsShop;
 		if (skinsShop == null) 
             Debug.LogError("Магазин скинов не инициализировался!", this);
         // This line still runs after the error above, so a missing skins shop throws here.
