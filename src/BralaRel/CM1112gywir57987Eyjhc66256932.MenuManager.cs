@@ -114,7 +114,7 @@ namespace BralaRel
 
             if (!PlayerPrefs.HasKey("sound"))
             {
-                PlayerPrefs.SetInt("sound", 1);
+                PlayerPrefs.SetFloat("sound", 1);
             }
             if (!PlayerPrefs.HasKey("currentLevel"))
             {
