@@ -192,9 +192,12 @@ public class CrosspromoLoader : MonoSingleton<CrosspromoLoader>
 
                 if (string.IsNullOrEmpty(www.error))
                 {
-                    // The pivot is the bottom-left corner, not the centre.
-                    var itemTexture = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0f, 0f));
-                    if(itemTexture != null)
+                    // The pivot is the bottom-left corner, not the centre. Each read of www.texture
+                    // makes a new texture, so it is read once.
+                    var iconTexture = www.texture;
+                    var itemTexture = Sprite.Create(iconTexture, new Rect(0, 0, iconTexture.width, iconTexture.height), new Vector2(0f, 0f));
+                    // An item that another pass made ready meanwhile is not announced twice.
+                    if(itemTexture != null && !item.isReady)
                     {
                         // The sprite carries the item id as its name.
                         itemTexture.name = item.id;
@@ -230,7 +233,7 @@ public class CrosspromoLoader : MonoSingleton<CrosspromoLoader>
     public static string MD5Hash(string input)
     {
         StringBuilder hash = new StringBuilder();
-        MD5CryptoServiceProvider md5provider = new MD5CryptoServiceProvider();
+        using MD5CryptoServiceProvider md5provider = new MD5CryptoServiceProvider();
         byte[] bytes = md5provider.ComputeHash(new UTF8Encoding().GetBytes(input));
      
         for (int i = 0; i < bytes.Length; i++)
