@@ -76,7 +76,9 @@ public class MenuTests
     public void SoundAndSettings()
     {
         var runner = TestGame.Start();
-        runner.Execute("tap btnSoundOnOff");                  // the pref starts at "off": this tap turns it on
+        runner.Execute("tap btnSoundOnOff");                  // sound starts on: this tap mutes, the next one turns it on
+        Assert.Equal(0, PlayerPrefs.GetInt("soundOnOff"));
+        runner.Execute("tap btnSoundOnOff");
         Assert.Equal(1, PlayerPrefs.GetInt("soundOnOff"));
         runner.Execute("tap btnOptions");
         Assert.Contains("LicensesText \"Music: placeholder tracks, free licence.\"", runner.Show());

@@ -196,7 +196,7 @@ namespace BralaRel
         {
             bool soundOn;
 
-            if (PlayerPrefs.GetInt("soundOnOff") == 0)
+            if (PlayerPrefs.GetInt("soundOnOff", 1) == 0)
             {
                 PlayerPrefs.SetInt("soundOnOff", 1);        // Записываем, что звук ВКЛЮЧЕН
                 soundOn = true;                             // Запуск звука
