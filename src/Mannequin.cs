@@ -98,6 +98,8 @@ public class Mannequin : Animal {
         // gives scale 2, so a 100x100 image gets a 200x200 texture.
         float scale = canvas.pixelRect.height / cs.referenceResolution.y;
         var imageSize = shopItem.skinImage.rectTransform.rect.size * scale;
+        // A mannequin made again lets go of its last texture first.
+        if (texture != null) texture.Release();
         if (Application.isPlaying) {
             texture = new RenderTexture((int)imageSize.x, (int)imageSize.y, 16);
         }

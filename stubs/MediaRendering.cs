@@ -156,6 +156,9 @@ namespace UnityEngine
         public int depth { get; set; }
 
         public static RenderTexture active { get; set; }
+
+        /// <summary>Unity frees the texture's memory (made again if it is used); nothing is held here.</summary>
+        public void Release() { }
     }
 
     public class Sprite : Object
