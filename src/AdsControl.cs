@@ -126,7 +126,7 @@ public class AdsControl : MonoBehaviour
 	private void PlayerDamaged(UnityEngine.Object obj, Health health, string str)
 	{
 		// если есть последний урон, то не показывать
-		if (IntervalAds.Instance)
+		if (useLastDamageAds && IntervalAds.Instance)
 		{
 			IntervalAds.Instance.HoldIntervalAdsForSeconds(10);
 		}
