@@ -77,7 +77,7 @@ public class MissionManager : MonoBehaviour
 
     public void NextMission()
     {
-        int missionIndex = PlayerPrefs.GetInt("currentLevel");
+        int missionIndex = currentLevel;
         missionIndex++;
         if (missionIndex >= levels.Length)
             missionIndex = 0;
@@ -85,6 +85,7 @@ public class MissionManager : MonoBehaviour
         levels[missionIndex].gameObject.SetActive(true);
 
         currentMission = levels[missionIndex];
+        currentLevel = missionIndex;
         currentMission.Initialize();
         currentMission.Activate();
         PlayerPrefs.SetInt("currentLevel", missionIndex);
