@@ -31,6 +31,7 @@ public class AbilitiesShop : ShopPanel
         if (!initialized) return;
 
         SkinsShop skinsShop = SkinsShop.Instance;
+        if (skinsShop == null) skinsShop = ShopController.Instance.skinsShop;
 		if (skinsShop == null) 
             Debug.LogError("Магазин скинов не инициализировался!", this);
         // This line still runs after the error above, so a missing skins shop throws here.
@@ -149,8 +150,10 @@ public class AbilitiesShop : ShopPanel
             {
                 buyableAbility.bought =
                     PlayerPrefs.GetInt(AbilityName(buyableAbility, selectedSkin) + "_bought") != 0;
-                // An ability that was not bought gets this shop added as a deactivator.
+                // An ability that was not bought gets this shop added as a deactivator; a bought
+                // one (the skin switched to may own it) has it removed.
                 if (!buyableAbility.bought) buyableAbility.ability.AddDeactivator(this);
+                else buyableAbility.ability.RemoveDeactivator(this);
             }
             catch (System.Exception e)
             {

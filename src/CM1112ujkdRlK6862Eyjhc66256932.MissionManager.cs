@@ -35,6 +35,8 @@ public class MissionManager : MonoBehaviour
             currentLevel = age.selected;
             age.Grew += OnGrow;
         }
+        if (currentLevel >= levels.Length)
+            currentLevel = 0;
         for (int i = 0; i < levels.Length; i++)
         {
             levels[i].Initialize();
@@ -75,7 +77,7 @@ public class MissionManager : MonoBehaviour
 
     public void NextMission()
     {
-        int missionIndex = PlayerPrefs.GetInt("currentLevel");
+        int missionIndex = currentLevel;
         missionIndex++;
         if (missionIndex >= levels.Length)
             missionIndex = 0;
@@ -83,6 +85,7 @@ public class MissionManager : MonoBehaviour
         levels[missionIndex].gameObject.SetActive(true);
 
         currentMission = levels[missionIndex];
+        currentLevel = missionIndex;
         currentMission.Initialize();
         currentMission.Activate();
         PlayerPrefs.SetInt("currentLevel", missionIndex);

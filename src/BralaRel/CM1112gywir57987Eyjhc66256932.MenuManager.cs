@@ -114,7 +114,7 @@ namespace BralaRel
 
             if (!PlayerPrefs.HasKey("sound"))
             {
-                PlayerPrefs.SetInt("sound", 1);
+                PlayerPrefs.SetFloat("sound", 1);
             }
             if (!PlayerPrefs.HasKey("currentLevel"))
             {
@@ -196,7 +196,7 @@ namespace BralaRel
         {
             bool soundOn;
 
-            if (PlayerPrefs.GetInt("soundOnOff") == 0)
+            if (PlayerPrefs.GetInt("soundOnOff", 1) == 0)
             {
                 PlayerPrefs.SetInt("soundOnOff", 1);        // Записываем, что звук ВКЛЮЧЕН
                 soundOn = true;                             // Запуск звука

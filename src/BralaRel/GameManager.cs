@@ -252,7 +252,6 @@ namespace BralaRel
             {
                 PlayerPrefs.SetInt("currentLevel", PlayerPrefs.GetInt("currentLevel") + 1);
             }
-            PlayerPrefs.SetInt("levelCurrent", PlayerPrefs.GetInt("currentLevel"));
 
             SceneManager.LoadScene("game");
         }
@@ -453,7 +452,7 @@ namespace BralaRel
             int _stars = 0;
 
             // The level's score is added to the saved total before the win screen opens.
-            PlayerPrefs.SetInt("scores", PlayerPrefs.GetInt("scores") + ScoresOnCurrentLevel);
+            AddMoney(ScoresOnCurrentLevel);
             SetGameState(GameState.Win);
 
             // Star thresholds: 300 or more gives 3 stars, 200 to 299 gives 2, and anything lower
@@ -486,9 +485,9 @@ namespace BralaRel
             }
 
             //save this result
-            if (PlayerPrefs.GetInt("levelStars" + PlayerPrefs.GetInt("levelCurrent")) < _stars)
+            if (PlayerPrefs.GetInt("levelStars" + PlayerPrefs.GetInt("currentLevel")) < _stars)
             {
-                PlayerPrefs.SetInt("levelStars" + PlayerPrefs.GetInt("levelCurrent"), _stars);
+                PlayerPrefs.SetInt("levelStars" + PlayerPrefs.GetInt("currentLevel"), _stars);
             }
         }
 
@@ -545,7 +544,7 @@ namespace BralaRel
 
         public void SetAngryAnimal(bool isAngryAnimal)
         {
-            this.isAngryAnimal = isAngryAnimal;
+            settings.isAngryAnimal = isAngryAnimal;
         }
 
         [SerializeField, Header("Game Parameters")]
@@ -727,8 +726,14 @@ namespace BralaRel
 
         void OnDestroy()
         {
-            // Unsubscribes so the static ad load event does not call a destroyed manager.
+            // Unsubscribes so the static ad load event and game events do not call a destroyed manager.
             UnityMonetizationContent.RemoveOnLoadListener(OnAdsLoaded);
+            GameEvents.OnWinLevel -= CompleteTask;
+            GameEvents.OnAddMoney -= AddMoney;
+            GameEvents.OnClearPrefs -= ClearPlayerPrefs;
+            // The textures made for the menu backdrop go with the manager.
+            Destroy(mainScreenRenderTexture);
+            if (tempTexture2D != null) Destroy(tempTexture2D);
         }
 
         void Init()
@@ -924,6 +929,7 @@ namespace BralaRel
                 {
                     cameraMain.targetTexture = mainScreenRenderTexture;
                     cameraMain.Render();
+                    if (tempTexture2D != null) Destroy(tempTexture2D);
                     tempTexture2D = RTImage(cameraMain);
                     cameraMain.targetTexture = null;
                     backgroundCamImage.texture = mainScreenRenderTexture;
