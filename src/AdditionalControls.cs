@@ -26,9 +26,9 @@ public class AdditionalControls : MonoBehaviour
     // Use this for initialization
     void OnEnable()
     {
-        // Needs at least one forward and one backward ControlsButton child; First throws
-        // otherwise.
-        var buttons = GetComponentsInChildren<ControlsButton>();
+        // Needs at least one forward and one backward ControlsButton child, active or not; First
+        // throws otherwise.
+        var buttons = GetComponentsInChildren<ControlsButton>(true);
         forwardButton = buttons.First(o => o.forward);
         backwardButton = buttons.First(o => !o.forward);
         CreateVirtualAxis();
@@ -59,7 +59,7 @@ public class AdditionalControls : MonoBehaviour
         CrossPlatformInputManager.RegisterVirtualAxis(m_ForwardVirtualAxis);
         forwardButton.gameObject.SetActive(m_UseForward);
         backwardButton.gameObject.SetActive(m_UseBackward);
-        // Handlers are added on every enable and never removed, so each enable adds another set.
+        // Handlers are added on every enable and removed again in OnDisable.
         if (m_UseForward)
         {
             forwardButton.PointerDown += CheckButton;
@@ -81,18 +81,26 @@ public class AdditionalControls : MonoBehaviour
         m_ForwardVirtualAxis.Remove();
         CrossPlatformInputManager.UnRegisterVirtualAxis(axisName);
         m_ForwardVirtualAxis = null;
+        forwardButton.PointerDown -= CheckButton;
+        forwardButton.PointerEnter -= CheckButton;
+        forwardButton.PointerExit -= UncheckButton;
+        forwardButton.PointerUp -= UncheckButton;
+        backwardButton.PointerDown -= CheckButton;
+        backwardButton.PointerEnter -= CheckButton;
+        backwardButton.PointerExit -= UncheckButton;
+        backwardButton.PointerUp -= UncheckButton;
     }
 
     public void UncheckButton(PointerEventData data, ControlsButton button)
     {
-        // While the other direction's button is active, releasing a button sets 0 for backward and
-        // -1 for forward, not always 0.
+        // While the other direction's button is active, releasing a button sets that direction: 1
+        // when backward is released, -1 when forward is, not always 0.
         bool footlessCheck = button.forward && backwardButton.active;
         bool footfulCheck = !button.forward && forwardButton.active;
         if (!footlessCheck && !footfulCheck)
             UpdateVirtualAxis(0f);
         else
-            UpdateVirtualAxis(!button.forward ? 0 : -1);
+            UpdateVirtualAxis(!button.forward ? 1 : -1);
     }
 
     private void CheckButton(PointerEventData data, ControlsButton button)

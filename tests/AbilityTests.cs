@@ -35,7 +35,7 @@ public class AbilityTests
         Engine.Run(0.1f);
     }
 
-    // J16: the stick's axes walk and turn, the forward button walks, sprint runs faster on Endurance, which comes back.
+    // J16: the stick's axes walk and turn, the forward button walks (on when the back one held with it is let go), sprint runs faster on Endurance, which comes back.
     [Fact]
     public void AxesAndButtonsMoveSprintSpendsEndurance()
     {
@@ -61,6 +61,15 @@ public class AbilityTests
         runner.Execute("wait 1");
         runner.Execute("release ButtonBack");
         Assert.InRange(x - P.transform.position.x, 1f, 1.5f);
+
+        // Both held, back let go: the player walks on forward.
+        x = P.transform.position.x;
+        runner.Execute("hold ButtonForward");
+        runner.Execute("hold ButtonBack");
+        runner.Execute("release ButtonBack");
+        runner.Execute("wait 1");
+        runner.Execute("release ButtonForward");
+        Assert.InRange(P.transform.position.x - x, 4f, 5f);
 
         x = P.transform.position.x;
         runner.Execute("hold ButtonSprint");
