@@ -190,6 +190,8 @@ public class BotManager : MonoBehaviour
 
     IEnumerator InstantiateBotsCoroutine()
     {
+        while (true)
+        {
         foreach (BotArea botArea in botAreas)
         {
             // Adds at most respawnSpeed bots per area, and never past maxActiveBots.
@@ -227,8 +229,9 @@ public class BotManager : MonoBehaviour
                 }
             }
         }
-        // Yields once and ends, so this runs as a single refill after startup.
+        // Refills once a second, so bots removed on distance come back on the freed points.
         yield return yi;
+        }
     }
 
     public void RemoveBot(Bot bot)

@@ -39,7 +39,8 @@ public static class Wild
 public class BotTests
 {
     // J26: every kind spawns in its area with its map mark; a hurt deer runs, a hit boar turns angry, the wolf
-    // chases the player, the boss goes back to its lair, the car runs into the player and breaks, far bots go.
+    // chases the player, the boss goes back to its lair, the car runs into the player and breaks, far bots go and
+    // come back in reach.
     [Fact]
     public void BotsSpawnChaseFleeReturnDriveAndGo()
     {
@@ -89,6 +90,11 @@ public class BotTests
         runner.Execute("wait 2");
         Assert.DoesNotContain("Deer", Wild.Line(runner, "bots:"));
         Assert.True(deer == null && boss != null && !boss.gameObject.activeSelf);
+
+        // Back in reach: the removed ones spawn again.
+        Player.Instance.transform.position = Vector3.zero;
+        runner.Execute("wait 2");
+        Assert.Contains("Deer Enemie 30/30", Wild.Line(runner, "bots:"));
     }
 
     // J22: fly up and land near the ground (the land button shows only there), surf the lake and dive (the dive
@@ -158,7 +164,7 @@ public class BotTests
 
         var wolf = Wild.Bot("Wolf");
         player.position = wolf.transform.position + new Vector3(6f, 0f, 0f);
-        females[0].transform.position = player.position + new Vector3(1.5f, 0f, 0f);
+        females[0].transform.position = player.position + new Vector3(0f, 0f, 1.5f);   // beside the player: behind it, the player's body holds it off the wolf
         runner.Execute("wait 8");
         Assert.True(Wild.Health(wolf) < 40f);
 
