@@ -58,6 +58,9 @@ public class Door : MonoBehaviour
 			if (curAngle <= 0)
 			{
 				moved = false;
+				// A state recorded during the swing starts the swing back.
+				if (opened != isOpened)
+					SetState(opened);
 				yield break;
 			}
 
@@ -74,9 +77,8 @@ public class Door : MonoBehaviour
 
 	private void OnTriggerEnter(Collider coll)
 	{
-		// Trigger events are ignored while the door moves, so colliders entering mid-swing are not
-		// tracked.
-		if (!moved && !opened && !collsList.Contains(coll))
+		// Colliders entering or leaving mid-swing are tracked; the swing back starts when the swing ends.
+		if (!opened && !collsList.Contains(coll))
 		{
 			collsList.Add(coll);
 			SetState(true);
@@ -85,7 +87,7 @@ public class Door : MonoBehaviour
 
 	private void OnTriggerExit(Collider coll)
 	{
-		if (!moved && opened && collsList.Contains(coll))
+		if (opened && collsList.Contains(coll))
 		{
 			collsList.Remove(coll);
 			if (collsList.Count == 0)

@@ -43,7 +43,7 @@ public class ExtrasTests
         Assert.True(Vector3.Angle(sign.forward, cam.position - sign.position) < 1f);
     }
 
-    // J28: the door opens when the player's trigger comes in and closes once it has left.
+    // J28: the door opens when the player's trigger comes in and closes once it has left, also when it left mid-swing.
     [Fact]
     public void DoorOpensForTheAnimalAndClosesAfter()
     {
@@ -55,6 +55,13 @@ public class ExtrasTests
         runner.Execute("wait 3");
         runner.Execute("axis Vertical 0");
         Assert.True(Player.Instance.transform.position.z > 20f);
+        Assert.Contains("door: Door 0°", runner.Show());
+
+        // Out again before the leaf has turned all the way: it closes once it has.
+        Player.Instance.transform.position = new Vector3(0f, 0f, 14f);
+        runner.Execute("wait 0.3");
+        Player.Instance.transform.position = new Vector3(0f, 0f, 24f);
+        runner.Execute("wait 3");
         Assert.Contains("door: Door 0°", runner.Show());
     }
 
