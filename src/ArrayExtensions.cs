@@ -14,12 +14,12 @@ public static class ArrayExtensions
         T[] result = new T[count];
         for (int i = 0; i < count; i++)
         {
-            // Unique picks only when count is under the length; otherwise repeats are allowed so
-            // the loop always ends.
-            if (count < array.Length)
+            // Unique picks only when count is under the number of distinct values; otherwise
+            // repeats are allowed so the loop always ends. Only the slots filled so far count.
+            if (count < array.Distinct().Count())
             {
                 T t = array.RandomItem();
-                while (result.Contains(t))
+                while (Array.IndexOf(result, t, 0, i) >= 0)
                     t = array.RandomItem();
                 result[i] = t;
             }
@@ -36,11 +36,11 @@ public static class ArrayExtensions
         T[] result = new T[count];
         for (int i = 0; i < count; i++)
         {
-            if (count < array.Length)
+            if (count < array.Distinct().Count())
             {
                 T t = array.RandomItem();
                 if (!canRepeat)
-                    while (result.Contains(t))
+                    while (Array.IndexOf(result, t, 0, i) >= 0)
                         t = array.RandomItem();
                 result[i] = t;
             }

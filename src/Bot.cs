@@ -87,8 +87,7 @@ public class Bot : Animal
             else
             {
                 GameObject tempMark = GamePrefabs.Prefabs.mapMark;
-                // Unlike the branches above, this needs MapController.Instance to exist.
-                mapMark = Instantiate(tempMark, transform.position.XZ(MapController.Instance.cameraHeight), tempMark.transform.rotation);
+                mapMark = Instantiate(tempMark, transform.position.XZ(!MapController.Instance ? 30 : MapController.Instance.cameraHeight), tempMark.transform.rotation);
                 mapMark.transform.parent = GameManager.Instance.mapMarksContainer;
                 Renderer temp = mapMark.GetComponentInChildren<Renderer>();
                 Material temp2 = temp.material;

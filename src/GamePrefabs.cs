@@ -151,14 +151,18 @@ public class GamePrefabs : MonoBehaviour
             }
 
 			// A destroyed item compares equal to null under Unity's rules. Its point is freed only
-			// after the refill, so the refill never reuses the point that was just lost.
+			// after the refill, so the refill reuses the point that was just lost only when no
+			// other point is free.
 			if (spawned[checkIndex].go == null)
 			{
-			    if (keepCount && usefulPoints.Count > 0)
+			    bool full = usefulPoints.Count == 0;
+			    if (keepCount && !full)
 			    {
 			        SpawnItem(usefulPoints.RandomItem());
 			    }
 				usefulPoints.Add(spawned[checkIndex].point);
+				if (keepCount && full)
+					SpawnItem(spawned[checkIndex].point);
 				spawned.RemoveAt(checkIndex);
 				// The step back offsets the increment below, so the entry that moved into this
 				// slot is checked next.

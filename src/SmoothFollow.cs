@@ -64,11 +64,15 @@ public class SmoothFollow : MonoBehaviour
 
 			transform.position = targetPos;
 
-			// Rotation is blended by how far along the start-to-target line the camera sits: 0 at
-			// the start, 1 at the target.
-			var wallClipDistanceNormalized = (transform.position - wallClipStartPos.position).magnitude /
-			                                 (wallClipStartPos.position - target.position).magnitude;
-			var wallClipRot = Quaternion.Lerp(wallClipStartPos.rotation, target.rotation, wallClipDistanceNormalized);
+			// With the wall clip on, rotation is blended by how far along the start-to-target line
+			// the camera sits: 0 at the start, 1 at the target.
+			var wallClipRot = target.rotation;
+			if (useWallClip)
+			{
+				var wallClipDistanceNormalized = (transform.position - wallClipStartPos.position).magnitude /
+				                                 (wallClipStartPos.position - target.position).magnitude;
+				wallClipRot = Quaternion.Lerp(wallClipStartPos.rotation, target.rotation, wallClipDistanceNormalized);
+			}
 
 			transform.rotation = Quaternion.Lerp(transform.rotation, wallClipRot, Time.deltaTime * rotationDamping);
 		}

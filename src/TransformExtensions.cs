@@ -32,11 +32,9 @@ public static class TransformExtensions
 
     public static void Set(this Transform transform, Transform target, Transform offset, bool setScale = false, bool setParent = false)
     {
-        // The offset's local rotation is taken away from the target's world angles, so that after
+        // The offset's local rotation is taken away from the target's rotation, so that after
         // placement the offset child lines up with the target.
-        var tAngle = target.eulerAngles.ToAngles();
-        var oAngle = offset.localEulerAngles.ToAngles();
-        transform.eulerAngles = (tAngle - oAngle);
+        transform.rotation = target.rotation * Quaternion.Inverse(offset.localRotation);
         // Keeps the same offset between this transform and the offset child. This assumes the
         // offset child is under this transform.
         transform.position = target.position + (transform.position - offset.position);
