@@ -190,8 +190,6 @@ public class BotManager : MonoBehaviour
 
     IEnumerator InstantiateBotsCoroutine()
     {
-        while (true)
-        {
         foreach (BotArea botArea in botAreas)
         {
             // Adds at most respawnSpeed bots per area, and never past maxActiveBots.
@@ -229,9 +227,9 @@ public class BotManager : MonoBehaviour
                 }
             }
         }
-        // Refills once a second, so bots removed on distance come back on the freed points.
+        // Refills again after a second, so bots removed on distance come back on the freed points.
         yield return yi;
-        }
+        StartCoroutine(InstantiateBotsCoroutine());
     }
 
     public void RemoveBot(Bot bot)

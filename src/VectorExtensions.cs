@@ -72,29 +72,6 @@ public static class VectorExtensions
     }
 
     /// <summary>
-    /// Euler angles from 0..360 to -180..180, e.g. 350 becomes -10, so differences of angles take
-    /// the short way.
-    /// </summary>
-    public static Vector3 ToAngles(this Vector3 v)
-    {
-        return new Vector3(ToAngle(v.x), ToAngle(v.y), ToAngle(v.z));
-    }
-
-    static float ToAngle(float a)
-    {
-        a %= 360f;
-        if (a > 180f)
-        {
-            a -= 360f;
-        }
-        else if (a <= -180f)
-        {
-            a += 360f;
-        }
-        return a;
-    }
-
-    /// <summary>
     /// Reads what Vector3.ToString writes, e.g. "(1.50, 0.00, -2.25)". Text that is not three
     /// numbers gives Vector3.zero.
     /// </summary>
