@@ -125,6 +125,8 @@ public class AgressiveAbility : PassiveAbility, IItemChecker
                 pathFinder.SetTarget(this, animal.animalTransform);
 
                 triggerCollider.itemCheckers.Remove(this);
+                // The trigger no longer reports leavers, so the enemies met so far are dropped.
+                otherAnimals.Clear();
             }
         }
 
@@ -178,6 +180,7 @@ public class AgressiveAbility : PassiveAbility, IItemChecker
                 if (animalHealth != null && animalHealth.Value > 0)
                 {
                     otherAnimals.Add(animal);
+                    animalHealth.Death -= RecheckAnimals;
                     animalHealth.Death += RecheckAnimals;
                 }
             }

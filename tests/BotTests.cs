@@ -70,6 +70,17 @@ public class BotTests
         Assert.Contains(" angry", Wild.Line(runner, "bots:").Split(';').First(b => b.Contains("Wolf")));
         Assert.True(Wild.Health(Player.Instance) < 100f);
 
+        // The fight drifts past the let-go radius with the player in the wolf's mouth: the wolf lets go, and once
+        // angry again it comes for the player, not biting where the player was.
+        var drift = new Vector3(0f, 0f, -25f);
+        wolf.transform.position += drift;
+        Player.Instance.transform.position += drift;
+        runner.Execute("wait 2.5");
+        Assert.False(wolf.GetAbility<AgressiveAbility>().activated);
+        Player.Instance.transform.position = wolf.transform.position + new Vector3(8f, 0f, 0f);
+        runner.Execute("wait 6");
+        Assert.True(Vector3.Distance(wolf.transform.position, Player.Instance.transform.position) < 4f);
+
         var boss = Wild.Bot("Boss");
         boss.transform.position = new Vector3(0f, 0f, 30f);
         runner.Execute("wait 6");
