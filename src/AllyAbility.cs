@@ -206,8 +206,9 @@ public class AllyAbility : PassiveAbility, IItemChecker
 		{
 			BecameAlly(this);
 		}
-		// Death is subscribed again here although AbilityAwake already subscribed it; OnDeath and
+		// Death is subscribed once: AbilityAwake's subscription is dropped first, since OnDeath and
 		// DeleteAlly each remove only one subscription.
+		health.Death -= OnDeath;
 		health.Death += OnDeath;
 	}
 

@@ -28,9 +28,8 @@ public class SpawnAlliesAbility : ActiveAbility
 	{
 		base.Update();
 
-		// Activation requires a full bar; since the check is <=, one spawn is still allowed when
-		// spawned equals MaxAllies.
-		if (spawnStat.Value == spawnStat.maxValue && sizeOfPackAbility.spawned <= sizeOfPackAbility.MaxAllies)
+		// Activation requires a full bar and fewer than MaxAllies spawned.
+		if (spawnStat.Value == spawnStat.maxValue && sizeOfPackAbility.spawned < sizeOfPackAbility.MaxAllies)
 		{
 			AddActivator(this);
 		}
@@ -60,7 +59,7 @@ public class SpawnAlliesAbility : ActiveAbility
     {
         var spawner = col.GetComponent<AlliesSpawner>();
 		// Only a spawner this animal created advances, and only while standing in it.
-		if (spawner != null && spawner.parentAnimal == this.animal && sizeOfPackAbility.spawned <= sizeOfPackAbility.MaxAllies)
+		if (spawner != null && spawner.parentAnimal == this.animal && sizeOfPackAbility.spawned < sizeOfPackAbility.MaxAllies)
         {
             // At 0.1 per second, a spawner takes about ten seconds of standing in it to finish.
             spawner.currentProgress += Time.deltaTime * 0.1f;

@@ -15,7 +15,7 @@ public class BalanceBookTests
     }
 
     /// <summary>Changes one cell of a written sheet, as an edited book would have it.</summary>
-    static void SetCell(string sheet, string row, string field, float value)
+    internal static void SetCell(string sheet, string row, string field, float value)
     {
         var rows = JsonNode.Parse(File.ReadAllText(SheetFile(sheet))).AsArray();
         rows.First(r => (string)r["name"] == row)[field] = value;
@@ -23,7 +23,7 @@ public class BalanceBookTests
     }
 
     /// <summary>Reads the book back from its files (as WorldInit does) and enters the game past the tutorial.</summary>
-    static void ReloadBookAndPlay()
+    internal static void ReloadBookAndPlay()
     {
         bool found = false;
         BalanceBookLoader.Instance.ReadBookFromFile("balance", ok => found = ok);

@@ -181,19 +181,35 @@ public class BotTests
     }
 
     // J23 variants: in the AngryAnimal game the full allies bar hatches an ally where the player stands (the records
-    // count it); while the player is a child (the ages variant) a ghost ally follows it, gone once it grows.
+    // count it), up to the pack's size (one, in this book), and a dead one leaves room; while the player is a child
+    // (the ages variant) a ghost ally follows it, gone once it grows.
     [Fact]
     public void AlliesHatchFromTheBarAndAGhostFollowsTheChild()
     {
-        var runner = Wild.Start();
+        var runner = TestGame.Start();
+        BalanceBookTests.SetCell("PlayerAbilities", "SizeOfPack", "baseLevel", 1f);
+        BalanceBookTests.ReloadBookAndPlay();
         BralaRel.GameManager.Instance.settings.isAngryAnimal = true;
         Assert.Equal("no active button named 'ButtonSpawnAllies'", runner.Execute("tap ButtonSpawnAllies"));
         runner.Execute("wait 20");
         Assert.Contains("AlliesBar 100/100", runner.Execute("wait 0.1") + Wild.Line(runner, "stats:"));
         runner.Execute("tap ButtonSpawnAllies");
+        // A second spawner, laid before the first hatches.
+        var player = Player.Instance.transform;
+        player.position = new Vector3(6f, 0f, 0f);
+        runner.Execute("wait 20");
+        runner.Execute("tap ButtonSpawnAllies");
+        player.position = Vector3.zero;
         runner.Execute("wait 4");
         Assert.Contains("Female Ally 60/60 (0, 0, 0) ally", Wild.Line(runner, "bots:"));
         Assert.Equal(1, RecordsCounter.Instance.allies);
+        player.position = new Vector3(6f, 0f, 0f);
+        runner.Execute("wait 16");
+        Assert.Equal(1, Wild.Line(runner, "bots:").Split(" ally").Length - 1);
+        Assert.Equal("no active button named 'ButtonSpawnAllies'", runner.Execute("tap ButtonSpawnAllies"));
+        var ally = System.Array.Find(Object.FindObjectsOfType<AllyAbility>(), a => a.isAlly);
+        ally.GetAbility<Health>().ApplyDamage(null, "bitten", 100f);
+        Assert.Equal(0, Player.Instance.GetAbility<SizeOfPackAbility>().spawned);
 
         Scenes.Ages = true;
         try
