@@ -120,7 +120,7 @@ public class AllyAbility : PassiveAbility, IItemChecker
 							Health ability2 = component3.GetAbility<Health>();
 							// A later valid hit in the same sweep overrides an earlier one, so the
 							// last aggressor found becomes the target.
-							if (ability != null && ability.activated && ability2 != null && ability2.Value >= 0f)
+							if (ability != null && ability.activated && ability2 != null && ability2.Value > 0f)
 							{
 								pathFindAbility.SetTarget(this, component3.transform);
 							}

@@ -178,6 +178,24 @@ public class BotTests
         Assert.Contains("allies: 1", runner.Show());
         Assert.Contains("Female Ally 60/60 (", Wild.Line(runner, "bots:").Split(';')[0]);
         Assert.EndsWith(" ally mark", Wild.Line(runner, "bots:").Split(';')[0]);
+
+        // A wolf killed while angry is no threat: past its body the ally keeps to the player.
+        var ally = System.Array.Find(Object.FindObjectsOfType<AllyAbility>(), a => a.isAlly);
+        wolf = Wild.Bot("Wolf");
+        player = Player.Instance.transform;
+        player.position = wolf.transform.position + new Vector3(8f, 0f, 0f);
+        runner.Execute("wait 2");
+        for (int i = 0; i < 4; i++)
+        {
+            Wild.Face(wolf);
+            runner.Execute("tap ButtonAttack");
+            runner.Execute("wait 0.3");
+        }
+        Assert.Contains("Wolf Enemie 0/40", Wild.Line(runner, "bots:"));
+        player.position = new Vector3(8f, 0f, 0f);
+        wolf.transform.position = new Vector3(14f, 0f, 0f);
+        runner.Execute("wait 15");
+        Assert.True(Vector3.Distance(ally.transform.position, player.position) < 3f);
     }
 
     // J23 variants: in the AngryAnimal game the full allies bar hatches an ally where the player stands (the records
