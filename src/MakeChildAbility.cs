@@ -49,9 +49,9 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
     {
         base.Act();
 
-        var allies = getAllysAbility.allies;
-        // Drops allies already used for breeding and allies that are still active children, so
-        // only these can be picked as the mate.
+        var allies = new List<AllyAbility>(getAllysAbility.allies);
+        // Drops, from a copy of the pack, allies already used for breeding and allies that are
+        // still active children, so only the others can be picked as the mate.
         allies.RemoveAll((AllyAbility o) => o.iFuckedWithYou || o.GetAbility<ChildAbility>() != null && o.GetAbility<ChildAbility>().active);
 
         var female = allies.RandomItem();
@@ -199,6 +199,7 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
         // Clears the home activator, so another birth needs the home to be triggered again.
         while (activators.Count > 0)
             RemoveActivator(activators[0]);
+        RemoveDeactivator(this);
 
         Mission.Progress(TaskType.MakeAChild, 1);
     }
@@ -232,8 +233,8 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
             childAbility.parentFemale = female.animal;
         childAbility.parent = parentAbility;
 
-        // Each living child keeps this ability deactivated, which blocks breeding while the
-        // children exist.
+        // Each living child keeps this ability deactivated, which blocks breeding until the
+        // children grow up or die.
         AddDeactivator(childAbility);
 
         if (ChildBorn != null)

@@ -85,6 +85,9 @@ public class ParentAbility : Ability
     public void OnChildDies(Health health, string source)
     {
         var child = health.GetAbility<ChildAbility>();
+        // A child that grew up is no longer counted here.
+        if (!childs.Contains(child))
+            return;
         if (child)
         {
             makeChildAbility.RemoveDeactivator(child);
@@ -115,6 +118,7 @@ public class ParentAbility : Ability
         var age = grownChild.GetAbility<AgeAbility>();
         age.Set(growUpAge);
         childs.Remove(grownChild);
+        makeChildAbility.RemoveDeactivator(grownChild);
         PlayerPrefs.SetInt("childsCount", childs.Count);
         var grown = new GrownChild(grownChild, grownChild.animal.animalTransform.position);
         Instantiate(GamePrefabs.Prefabs.childGrowUpParticles, grownChild.transform.position, GamePrefabs.Prefabs.childGrowUpParticles.transform.rotation);

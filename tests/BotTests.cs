@@ -292,6 +292,14 @@ public class BotTests
         Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
         Assert.Equal(0, PlayerPrefs.GetInt("childsCount"));
 
+        // The brood grown, a new mate at home gives a new cub.
+        Wild.Face(Wild.Bot("Female"));
+        runner.Execute("tap ButtonGetAllies");
+        atHome();
+        runner.Execute("tap ButtonMakeChild");
+        runner.Execute("wait 19");
+        Assert.Contains("allies: 0  children: 1  grown: 1", runner.Show());
+
         SceneManager.LoadScene("game");
         runner.Execute("wait 0.5");
         Assert.Contains("grown: 1", runner.Show());
@@ -299,12 +307,42 @@ public class BotTests
         Assert.Contains(" GrownAge", Wild.Line(runner, "bots:").Split(';')[0]);
     }
 
-    // J24: a child not yet grown at the end of a run is back in the next, its parent's ally.
+    // J24: a child not yet grown at the end of a run is back in the next, its parent's ally (grown up: killed, it is
+    // no child that starved).
     [Fact]
     public void AnUngrownChildIsBackOnTheNextRun()
     {
         var runner = TestGame.InGame("childsCount", 1);
         Assert.StartsWith("bots: Cub Ally 60/60", Wild.Line(runner, "bots:"));
         Assert.Contains("allies: 1", runner.Show());
+        Wild.Bot("Cub").GetAbility<Health>().ApplyDamage(null, "bitten", 100f);
+        Assert.Contains("allies: 0", runner.Show());
+        Assert.DoesNotContain("你所有的孩子都饿死了！", runner.Show());
+    }
+
+    // J24: at home with a mate already used for breeding and a new one, the new one breeds; the used one stays in
+    // the pack and its save.
+    [Fact]
+    public void AUsedMateStaysInThePack()
+    {
+        var runner = TestGame.Start();
+        PlayerPrefs.SetInt("tutorialShown", 1);
+        PlayerPrefs.SetInt("alliesCount", 2);
+        for (int i = 0; i < 2; i++)
+        {
+            PlayerPrefs.SetString("ally_" + i + "_name", "Female");
+            PlayerPrefs.SetInt("ally_" + i + "_canMakeChild", i);
+        }
+        SceneManager.LoadScene("game");
+        runner.Execute("wait 0.2");
+        var player = Player.Instance.transform;
+        player.position = Object.FindObjectOfType<Home>().transform.position + new Vector3(0f, 0f, -2.5f);
+        player.rotation = Quaternion.identity;
+        runner.Execute("wait 0.2");
+        runner.Execute("tap ButtonMakeChild");
+        runner.Execute("wait 19");
+        Assert.Contains("allies: 1  children: 1", runner.Show());
+        Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
+        Assert.Equal(0, PlayerPrefs.GetInt("ally_0_canMakeChild"));
     }
 }
