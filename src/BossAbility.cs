@@ -27,15 +27,12 @@ public class BossAbility : PassiveAbility
     public override void Act()
     {
         base.Act();
-        // Only while not chasing: beyond letGoRadius the boss walks back to its start.
-        if (!agressiveAbility.activated)
+        // Chasing or not: beyond letGoRadius the boss gives up and walks back to its start.
+        float dist = Vector3.Distance(animal.animalTransform.position, startPos.position);
+        if (dist > letGoRadius)
         {
-            float dist = Vector3.Distance(animal.animalTransform.position, startPos.position);
-            if (dist > letGoRadius)
-            {
-                pathFindAbility.SetTarget(agressiveAbility, startPos);
-                agressiveAbility.activated = false;
-            }
+            pathFindAbility.SetTarget(agressiveAbility, startPos);
+            agressiveAbility.activated = false;
         }
     }
 
@@ -50,5 +47,11 @@ public class BossAbility : PassiveAbility
     private void OnDisable()
     {
         OnDeactivate();
+    }
+
+    private void OnDestroy()
+    {
+        if (startPos != null)
+            Destroy(startPos.gameObject);
     }
 }

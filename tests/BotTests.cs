@@ -39,7 +39,8 @@ public static class Wild
 public class BotTests
 {
     // J26: every kind spawns in its area with its map mark; a hurt deer runs, a hit boar turns angry, the wolf
-    // chases the player, the boss goes back to its lair, the car runs into the player and breaks, far bots go.
+    // chases the player (anew after letting go), the boss goes back to its lair (lured too far from it too), the car
+    // runs into the player and breaks, far bots go.
     [Fact]
     public void BotsSpawnChaseFleeReturnDriveAndGo()
     {
@@ -84,6 +85,13 @@ public class BotTests
         var boss = Wild.Bot("Boss");
         boss.transform.position = new Vector3(0f, 0f, 30f);
         runner.Execute("wait 6");
+        Assert.True(boss.transform.position.z > 40f);
+        // Lured past its let-go radius (15 m from the lair), the angry boss gives up and goes back.
+        boss.transform.position = new Vector3(0f, 0f, 44f);
+        Player.Instance.transform.position = new Vector3(0f, 0f, 35f);
+        runner.Execute("wait 2.5");
+        Player.Instance.transform.position = new Vector3(0f, 0f, 27f);
+        runner.Execute("wait 8");
         Assert.True(boss.transform.position.z > 40f);
 
         // In the way of the car once it drives (it waits at each point it reaches).
