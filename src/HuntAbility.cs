@@ -232,6 +232,7 @@ public class HuntAbility : ActiveAbility
                             yield break;
                         }
                     }
+                    AddDeactivator(this);
                     StartChecking();
                 }
                 yield return pause ? yiPause : yiFrame;

@@ -21,8 +21,8 @@ public class RegenerationAbility : PassiveAbility
     public override void Act()
     {
         base.Act();
-        // No healing while satiety is at or below 0.1.
-        if (satiety.Value > 0.1f)
+        // No healing while satiety is at or below 0.1; an animal without satiety always heals.
+        if (satiety == null || satiety.Value > 0.1f)
         {
             // Multiplying by refreshTime makes regenSpeed a rate per second whatever the timer
             // interval is.
