@@ -66,6 +66,9 @@ public class AttackAbility : ActiveAbility
     
     public override void Act()
     {
+        // Without enduranceCost left there is no attack.
+        if (!CheckEndurance())
+            return;
         base.Act();
 
         // Act only starts the timer and the animation; the damage comes later in Update through
@@ -79,7 +82,7 @@ public class AttackAbility : ActiveAbility
         // Holds movement for the length of the attack animation.
         moveAbility.delay = animationDuration;
         if (endurance != null)
-            endurance.Change(-5);
+            endurance.Change(-enduranceCost);
     }
 
     void ActAttack()

@@ -32,6 +32,7 @@ public class PoisonAttack : ActiveAbility, IItemChecker
 	public Action<PoisonAttack, Health> Attacked;
 
 	Venom venom;
+	float basePoisonDuration = -1;
 	/// <summary>
 	/// Enemy healths currently inside the trigger, filled and emptied by CheckItem and UncheckItem.
 	/// </summary>
@@ -89,6 +90,7 @@ public class PoisonAttack : ActiveAbility, IItemChecker
             if (ph == null)
             {
                 ph = new PoisonedHealth(health);
+                health.Death -= OnAnimalDies;
                 health.Death += OnAnimalDies;
                 poisonedHealths.Add(ph);
             }
@@ -143,9 +145,11 @@ public class PoisonAttack : ActiveAbility, IItemChecker
 
     public override void UpdateLevel()
     {
-        // The increase is added to the current duration on each call, so repeated level updates
-        // add up.
-        poisonDuration += perLevelDurationEncrease * level;
+        // The increase is added to the base duration, kept from the first call, so repeated level
+        // updates don't add up.
+        if (basePoisonDuration < 0)
+            basePoisonDuration = poisonDuration;
+        poisonDuration = basePoisonDuration + perLevelDurationEncrease * level;
     }
 
     public void CheckItem(GameObject item)

@@ -39,6 +39,7 @@ public class PredatorAbility : Ability, IItemChecker
 				}
 				else
 				{
+					health.Death -= OnOtherAnimalDies;
 					health.Death += OnOtherAnimalDies;
 				}
             }

@@ -57,8 +57,8 @@ public class SuperAttackAbility : ActiveAbility
             Flag ="native";
         }
         try {
-            AndroidJavaClass jc = new AndroidJavaClass("com.kdivs.KdTool");
-            jc.CallStatic("showKds", Flag,8);
+            using (AndroidJavaClass jc = new AndroidJavaClass("com.kdivs.KdTool"))
+                jc.CallStatic("showKds", Flag,8);
         } catch(Exception exp) {
 
         }

@@ -19,7 +19,7 @@ namespace UnityEngine
     }
 
     /// <summary>No Android device here: each static call is written to the console.</summary>
-    public class AndroidJavaClass
+    public class AndroidJavaClass : IDisposable
     {
         readonly string className;
 
@@ -30,6 +30,9 @@ namespace UnityEngine
             var parts = Array.ConvertAll(args ?? new object[0], a => a is string s ? "\"" + s + "\"" : a?.ToString() ?? "null");
             Console.WriteLine("[android] " + className + "." + methodName + "(" + string.Join(", ", parts) + ")");
         }
+
+        /// <summary>No Java object behind it to release.</summary>
+        public void Dispose() { }
     }
 
     /// <summary>
