@@ -85,9 +85,8 @@ public class ParentAbility : Ability
     public void OnChildDies(Health health, string source)
     {
         var child = health.GetAbility<ChildAbility>();
-        // A child that grew up is no longer counted here.
-        if (!childs.Contains(child))
-            return;
+        // Only a child not yet grown (one in childs) can be the last of them to go.
+        bool wasChild = childs.Contains(child);
         if (child)
         {
             makeChildAbility.RemoveDeactivator(child);
@@ -95,7 +94,7 @@ public class ParentAbility : Ability
             PlayerPrefs.SetInt("childsCount", childs.Count);
         }
         // Once the last child is gone, makeChildAbility's own deactivator is lifted.
-        if(childs.Count == 0)
+        if(wasChild && childs.Count == 0)
         {
             GameManager.Instance.ShowInfo("你所有的孩子都饿死了！");
             makeChildAbility.RemoveDeactivator(makeChildAbility);
