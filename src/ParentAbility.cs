@@ -85,6 +85,8 @@ public class ParentAbility : Ability
     public void OnChildDies(Health health, string source)
     {
         var child = health.GetAbility<ChildAbility>();
+        // Only a child not yet grown (one in childs) can be the last of them to go.
+        bool wasChild = childs.Contains(child);
         if (child)
         {
             makeChildAbility.RemoveDeactivator(child);
@@ -92,7 +94,7 @@ public class ParentAbility : Ability
             PlayerPrefs.SetInt("childsCount", childs.Count);
         }
         // Once the last child is gone, makeChildAbility's own deactivator is lifted.
-        if(childs.Count == 0)
+        if(wasChild && childs.Count == 0)
         {
             GameManager.Instance.ShowInfo("你所有的孩子都饿死了！");
             makeChildAbility.RemoveDeactivator(makeChildAbility);
@@ -115,6 +117,7 @@ public class ParentAbility : Ability
         var age = grownChild.GetAbility<AgeAbility>();
         age.Set(growUpAge);
         childs.Remove(grownChild);
+        makeChildAbility.RemoveDeactivator(grownChild);
         PlayerPrefs.SetInt("childsCount", childs.Count);
         var grown = new GrownChild(grownChild, grownChild.animal.animalTransform.position);
         Instantiate(GamePrefabs.Prefabs.childGrowUpParticles, grownChild.transform.position, GamePrefabs.Prefabs.childGrowUpParticles.transform.rotation);

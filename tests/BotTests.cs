@@ -39,8 +39,8 @@ public static class Wild
 public class BotTests
 {
     // J26: every kind spawns in its area with its map mark; a hurt deer runs, a hit boar turns angry, the wolf
-    // chases the player, the boss goes back to its lair, the car runs into the player and breaks, far bots go and
-    // come back in reach.
+    // chases the player (anew after letting go), the boss goes back to its lair (lured too far from it too), the car
+    // runs into the player and breaks, far bots go and come back in reach.
     [Fact]
     public void BotsSpawnChaseFleeReturnDriveAndGo()
     {
@@ -71,9 +71,27 @@ public class BotTests
         Assert.Contains(" angry", Wild.Line(runner, "bots:").Split(';').First(b => b.Contains("Wolf")));
         Assert.True(Wild.Health(Player.Instance) < 100f);
 
+        // The fight drifts past the let-go radius with the player in the wolf's mouth: the wolf lets go, and once
+        // angry again it comes for the player, not biting where the player was.
+        var drift = new Vector3(0f, 0f, -25f);
+        wolf.transform.position += drift;
+        Player.Instance.transform.position += drift;
+        runner.Execute("wait 2.5");
+        Assert.False(wolf.GetAbility<AgressiveAbility>().activated);
+        Player.Instance.transform.position = wolf.transform.position + new Vector3(8f, 0f, 0f);
+        runner.Execute("wait 6");
+        Assert.True(Vector3.Distance(wolf.transform.position, Player.Instance.transform.position) < 4f);
+
         var boss = Wild.Bot("Boss");
         boss.transform.position = new Vector3(0f, 0f, 30f);
         runner.Execute("wait 6");
+        Assert.True(boss.transform.position.z > 40f);
+        // Lured past its let-go radius (15 m from the lair), the angry boss gives up and goes back.
+        boss.transform.position = new Vector3(0f, 0f, 44f);
+        Player.Instance.transform.position = new Vector3(0f, 0f, 35f);
+        runner.Execute("wait 2.5");
+        Player.Instance.transform.position = new Vector3(0f, 0f, 27f);
+        runner.Execute("wait 8");
         Assert.True(boss.transform.position.z > 40f);
 
         // In the way of the car once it drives (it waits at each point it reaches).
@@ -180,22 +198,56 @@ public class BotTests
         Assert.Contains("allies: 1", runner.Show());
         Assert.Contains("Female Ally 60/60 (", Wild.Line(runner, "bots:").Split(';')[0]);
         Assert.EndsWith(" ally mark", Wild.Line(runner, "bots:").Split(';')[0]);
+
+        // A wolf killed while angry is no threat: past its body the ally keeps to the player.
+        var ally = System.Array.Find(Object.FindObjectsOfType<AllyAbility>(), a => a.isAlly);
+        wolf = Wild.Bot("Wolf");
+        player = Player.Instance.transform;
+        player.position = wolf.transform.position + new Vector3(8f, 0f, 0f);
+        runner.Execute("wait 2");
+        for (int i = 0; i < 4; i++)
+        {
+            Wild.Face(wolf);
+            runner.Execute("tap ButtonAttack");
+            runner.Execute("wait 0.3");
+        }
+        Assert.Contains("Wolf Enemie 0/40", Wild.Line(runner, "bots:"));
+        player.position = new Vector3(8f, 0f, 0f);
+        wolf.transform.position = new Vector3(14f, 0f, 0f);
+        runner.Execute("wait 15");
+        Assert.True(Vector3.Distance(ally.transform.position, player.position) < 3f);
     }
 
     // J23 variants: in the AngryAnimal game the full allies bar hatches an ally where the player stands (the records
-    // count it); while the player is a child (the ages variant) a ghost ally follows it, gone once it grows.
+    // count it), up to the pack's size (one, in this book), and a dead one leaves room; while the player is a child
+    // (the ages variant) a ghost ally follows it, gone once it grows.
     [Fact]
     public void AlliesHatchFromTheBarAndAGhostFollowsTheChild()
     {
-        var runner = Wild.Start();
+        var runner = TestGame.Start();
+        BalanceBookTests.SetCell("PlayerAbilities", "SizeOfPack", "baseLevel", 1f);
+        BalanceBookTests.ReloadBookAndPlay();
         BralaRel.GameManager.Instance.settings.isAngryAnimal = true;
         Assert.Equal("no active button named 'ButtonSpawnAllies'", runner.Execute("tap ButtonSpawnAllies"));
         runner.Execute("wait 20");
         Assert.Contains("AlliesBar 100/100", runner.Execute("wait 0.1") + Wild.Line(runner, "stats:"));
         runner.Execute("tap ButtonSpawnAllies");
+        // A second spawner, laid before the first hatches.
+        var player = Player.Instance.transform;
+        player.position = new Vector3(6f, 0f, 0f);
+        runner.Execute("wait 20");
+        runner.Execute("tap ButtonSpawnAllies");
+        player.position = Vector3.zero;
         runner.Execute("wait 4");
         Assert.Contains("Female Ally 60/60 (0, 0, 0) ally", Wild.Line(runner, "bots:"));
         Assert.Equal(1, RecordsCounter.Instance.allies);
+        player.position = new Vector3(6f, 0f, 0f);
+        runner.Execute("wait 16");
+        Assert.Equal(1, Wild.Line(runner, "bots:").Split(" ally").Length - 1);
+        Assert.Equal("no active button named 'ButtonSpawnAllies'", runner.Execute("tap ButtonSpawnAllies"));
+        var ally = System.Array.Find(Object.FindObjectsOfType<AllyAbility>(), a => a.isAlly);
+        ally.GetAbility<Health>().ApplyDamage(null, "bitten", 100f);
+        Assert.Equal(0, Player.Instance.GetAbility<SizeOfPackAbility>().spawned);
 
         Scenes.Ages = true;
         try
@@ -260,6 +312,14 @@ public class BotTests
         Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
         Assert.Equal(0, PlayerPrefs.GetInt("childsCount"));
 
+        // The brood grown, a new mate at home gives a new cub.
+        Wild.Face(Wild.Bot("Female"));
+        runner.Execute("tap ButtonGetAllies");
+        atHome();
+        runner.Execute("tap ButtonMakeChild");
+        runner.Execute("wait 19");
+        Assert.Contains("allies: 0  children: 1  grown: 1", runner.Show());
+
         SceneManager.LoadScene("game");
         runner.Execute("wait 0.5");
         Assert.Contains("grown: 1", runner.Show());
@@ -267,12 +327,42 @@ public class BotTests
         Assert.Contains(" GrownAge", Wild.Line(runner, "bots:").Split(';')[0]);
     }
 
-    // J24: a child not yet grown at the end of a run is back in the next, its parent's ally.
+    // J24: a child not yet grown at the end of a run is back in the next, its parent's ally (grown up: killed, it is
+    // no child that starved).
     [Fact]
     public void AnUngrownChildIsBackOnTheNextRun()
     {
         var runner = TestGame.InGame("childsCount", 1);
         Assert.StartsWith("bots: Cub Ally 60/60", Wild.Line(runner, "bots:"));
         Assert.Contains("allies: 1", runner.Show());
+        Wild.Bot("Cub").GetAbility<Health>().ApplyDamage(null, "bitten", 100f);
+        Assert.Contains("allies: 0", runner.Show());
+        Assert.DoesNotContain("你所有的孩子都饿死了！", runner.Show());
+    }
+
+    // J24: at home with a mate already used for breeding and a new one, the new one breeds; the used one stays in
+    // the pack and its save.
+    [Fact]
+    public void AUsedMateStaysInThePack()
+    {
+        var runner = TestGame.Start();
+        PlayerPrefs.SetInt("tutorialShown", 1);
+        PlayerPrefs.SetInt("alliesCount", 2);
+        for (int i = 0; i < 2; i++)
+        {
+            PlayerPrefs.SetString("ally_" + i + "_name", "Female");
+            PlayerPrefs.SetInt("ally_" + i + "_canMakeChild", i);
+        }
+        SceneManager.LoadScene("game");
+        runner.Execute("wait 0.2");
+        var player = Player.Instance.transform;
+        player.position = Object.FindObjectOfType<Home>().transform.position + new Vector3(0f, 0f, -2.5f);
+        player.rotation = Quaternion.identity;
+        runner.Execute("wait 0.2");
+        runner.Execute("tap ButtonMakeChild");
+        runner.Execute("wait 19");
+        Assert.Contains("allies: 1  children: 1", runner.Show());
+        Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
+        Assert.Equal(0, PlayerPrefs.GetInt("ally_0_canMakeChild"));
     }
 }
