@@ -12,11 +12,12 @@ public static class ArrayExtensions
     public static T[] RandomArray<T>(this T[] array, int count)
     {
         T[] result = new T[count];
+        bool unique = count < array.Distinct().Count();
         for (int i = 0; i < count; i++)
         {
             // Unique picks only when count is under the number of distinct values; otherwise
             // repeats are allowed so the loop always ends. Only the slots filled so far count.
-            if (count < array.Distinct().Count())
+            if (unique)
             {
                 T t = array.RandomItem();
                 while (Array.IndexOf(result, t, 0, i) >= 0)
@@ -34,9 +35,10 @@ public static class ArrayExtensions
     public static T[] RandomArray<T>(this T[] array, int count, bool canRepeat)
     {
         T[] result = new T[count];
+        bool unique = count < array.Distinct().Count();
         for (int i = 0; i < count; i++)
         {
-            if (count < array.Distinct().Count())
+            if (unique)
             {
                 T t = array.RandomItem();
                 if (!canRepeat)
