@@ -47,20 +47,20 @@ public class GetAllysAbility : ActiveAbility, IItemChecker
         string name = PlayerPrefs.GetString("ally_" + i + "_name");
         Animal tempAnimal = InstantiateAlly(name);
 
-        AllyAbility ausbosgi = tempAnimal.GetAbility<AllyAbility>();
+        AllyAbility allyAbility = tempAnimal.GetAbility<AllyAbility>();
         // The stored flag is the inverse of iFuckedWithYou: 0 means true, 1 means false, matching
         // SaveAlly.
-        bool temptee = !(PlayerPrefs.GetInt("ally_" + i + "_canMakeChild") == 0);
-        ausbosgi.iFuckedWithYou = !temptee;
+        bool canMakeChild = PlayerPrefs.GetInt("ally_" + i + "_canMakeChild") != 0;
+        allyAbility.iFuckedWithYou = !canMakeChild;
 
         LoadCustomizes(i, tempAnimal);
-        ausbosgi.SetAlly(animal);
+        allyAbility.SetAlly(animal);
 
 
         #region addAlly
 
-        allies.Add(ausbosgi);
-        Health health = ausbosgi.GetAbility<Health>();
+        allies.Add(allyAbility);
+        Health health = allyAbility.GetAbility<Health>();
         if (health != null)
             health.Death += OnAllyDies;
         #endregion
@@ -86,8 +86,7 @@ public class GetAllysAbility : ActiveAbility, IItemChecker
         foreach (CustomizeAbillity customize in customizes)
         {
             // A customize with no saved value gets -1.
-            int temptteevil = PlayerPrefs.GetInt("ally_" + i + "_customize_" + customize.name, -1);
-            customize.selected = temptteevil;
+            customize.selected = PlayerPrefs.GetInt("ally_" + i + "_customize_" + customize.name, -1);
         }
     }
     public void SaveAllies()
@@ -128,9 +127,9 @@ public class GetAllysAbility : ActiveAbility, IItemChecker
 
         // Picks one random ally among the activators; RandomItem on an empty list is not guarded
         // here.
-        var temp = activators.FindAll(o => o as AllyAbility != null).RandomItem();
-        if(temp)
-            AddAlly(temp as AllyAbility);
+        var candidate = activators.FindAll(o => o as AllyAbility != null).RandomItem();
+        if(candidate)
+            AddAlly(candidate as AllyAbility);
     }
 
     public void AddAlly(AllyAbility ally)
