@@ -104,34 +104,34 @@ public class AllyAbility : PassiveAbility, IItemChecker
 			}
 			else
 			{
-				Animal component = pathFindAbility.target.GetComponent<Animal>();
-				Health component2 = component != null ? component.GetAbility<Health>() : null;
+				Animal targetAnimal = pathFindAbility.target.GetComponent<Animal>();
+				Health targetHealth = targetAnimal != null ? targetAnimal.GetAbility<Health>() : null;
 				// A new threat is searched for only while following the leader or when the current
 				// target's health is exactly zero.
-				if (pathFindAbility.target == ally.transform || (component != null && component2.Value == 0f))
+				if (pathFindAbility.target == ally.transform || (targetAnimal != null && targetHealth.Value == 0f))
 				{
-					bool flag = false;
+					bool leaderInRange = false;
 					foreach (RaycastHit raycastHit in Physics.SphereCastAll(animal.animalTransform.position, allyDefenseRadius, Vector3.up, allyDefenseRadius, allyDefenseMask))
 					{
-						Animal component3 = raycastHit.collider.GetComponent<Animal>();
-						if (component3 != null)
+						Animal hitAnimal = raycastHit.collider.GetComponent<Animal>();
+						if (hitAnimal != null)
 						{
-							AgressiveAbility ability = component3.GetAbility<AgressiveAbility>();
-							Health ability2 = component3.GetAbility<Health>();
+							AgressiveAbility hitAgressive = hitAnimal.GetAbility<AgressiveAbility>();
+							Health hitHealth = hitAnimal.GetAbility<Health>();
 							// A later valid hit in the same sweep overrides an earlier one, so the
 							// last aggressor found becomes the target.
-							if (ability != null && ability.activated && ability2 != null && ability2.Value > 0f)
+							if (hitAgressive != null && hitAgressive.activated && hitHealth != null && hitHealth.Value > 0f)
 							{
-								pathFindAbility.SetTarget(this, component3.transform);
+								pathFindAbility.SetTarget(this, hitAnimal.transform);
 							}
-							else if (component3 == ally)
+							else if (hitAnimal == ally)
 							{
-								flag = true;
+								leaderInRange = true;
 							}
 						}
 					}
 					// If the leader is not inside the sweep, the ally goes back to following it.
-					if (!flag)
+					if (!leaderInRange)
 					{
 						pathFindAbility.SetTarget(this, ally.transform);
 					}
@@ -146,11 +146,11 @@ public class AllyAbility : PassiveAbility, IItemChecker
 		{
 			pathFindAbility.targetReached = true;
 		}
-		Animal component = item.GetComponent<Animal>();
-		if (component != null)
+		Animal itemAnimal = item.GetComponent<Animal>();
+		if (itemAnimal != null)
 		{
-			AgressiveAbility ability = component.GetAbility<AgressiveAbility>();
-			var health = component.GetAbility<Health>();
+			AgressiveAbility ability = itemAnimal.GetAbility<AgressiveAbility>();
+			var health = itemAnimal.GetAbility<Health>();
 			if (ability != null && ability.activated && health != null && health.Value > 0)
 			{
 				// Only living animals with an active aggressive ability count as enemies; adding
@@ -166,10 +166,10 @@ public class AllyAbility : PassiveAbility, IItemChecker
 		{
 			pathFindAbility.targetReached = false;
 		}
-		Animal component = item.GetComponent<Animal>();
-		if (component != null)
+		Animal itemAnimal = item.GetComponent<Animal>();
+		if (itemAnimal != null)
 		{
-			AgressiveAbility ability = component.GetAbility<AgressiveAbility>();
+			AgressiveAbility ability = itemAnimal.GetAbility<AgressiveAbility>();
 			if (ability != null)
 			{
 				enemies.Remove(ability);
