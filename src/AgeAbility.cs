@@ -112,23 +112,23 @@ public class AgeAbility : CustomizeAbillity
         // them off, so shared ones are never flickered on and off.
         if (currentAge != null)
         {
-            List<Ability> abilitiesToActivate2 = new List<Ability>();
+            List<Ability> abilitiesToRelease = new List<Ability>();
             foreach (var item in currentAge.AbilitiesTypesToDeactivate)
             {
                 Type type = Type.GetType(item);
                 Ability ability = animal.GetAbility(type);
                 if (ability != null)
                 {
-                    abilitiesToActivate2.Add(ability);
+                    abilitiesToRelease.Add(ability);
                 }
             }
 
             foreach (var item in abilitiesToDeactivate)
             {
-                abilitiesToActivate2.Remove(item);
+                abilitiesToRelease.Remove(item);
             }
 
-            foreach (var item in abilitiesToActivate2)
+            foreach (var item in abilitiesToRelease)
             {
                 item.RemoveDeactivator(this);
             }
@@ -172,8 +172,8 @@ public class AgeAbility : CustomizeAbillity
             // When no customize-material renderers exist, every mesh and skinned mesh under the
             // animal gets the material.
             if(cmAbs.Count == 0 || totalRenderersCounter == 0) {
-                var tmp = animal.GetComponentsInChildren<Renderer>().Where(o => o as MeshRenderer || o as SkinnedMeshRenderer);
-				foreach (var renderer in tmp)
+                var renderers = animal.GetComponentsInChildren<Renderer>().Where(o => o as MeshRenderer || o as SkinnedMeshRenderer);
+				foreach (var renderer in renderers)
 				{
 				    renderer.sharedMaterial = age.UniqueMaterial;
 				}
