@@ -206,7 +206,7 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
 
     void SpawnEgg()
     {
-        GameObject egg = (GameObject)Instantiate(GamePrefabs.Prefabs.egg);
+        GameObject egg = Instantiate(GamePrefabs.Prefabs.egg);
         // Eggs fall back to the animal's position when there is no home, lifted 0.1 above it with
         // up to 1 unit of scatter.
         egg.transform.position = (home

@@ -45,7 +45,7 @@ public class SplashBloodAbility : Ability
 
     public void OnDamage(UnityEngine.Object source, Health health, string message)
     {
-        var splash = (GameObject)Instantiate(GamePrefabs.Prefabs.bloodParticles.RandomItem(), 
+        var splash = Instantiate(GamePrefabs.Prefabs.bloodParticles.RandomItem(), 
                                              animal.animalTransform.position, 
                                              animal.animalTransform.rotation);
         // Each splash is destroyed after five seconds.
