@@ -22,9 +22,9 @@ public class Endurance : StatAbility
         base.AbilityStart();
     }
 
-    private void ChangeMove(BaseMoveAbility obj)
+    private void ChangeMove(BaseMoveAbility newMoveAbility)
     {
-        moveAbility = obj;
+        moveAbility = newMoveAbility;
     }
 
     public override void Act()
