@@ -94,7 +94,7 @@ public abstract class ActiveAbility : Ability
 	protected override void OnDeactivate()
 	{
 		base.OnDeactivate();
-		if (!(animal == Player.Instance))
+		if (animal != Player.Instance)
 		{
 			return;
 		}
