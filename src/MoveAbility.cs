@@ -46,22 +46,22 @@ public class MoveAbility : BaseMoveAbility
 			{
 				// Crossing right with the ground normal gives a forward that lies along the slope;
 				// Lerp at deltaTime*8 eases into it instead of snapping.
-				Vector3 vector = Vector3.Lerp(animal.animalTransform.forward, Vector3.Cross(animal.animalTransform.right, hitInfo.normal).normalized, Time.deltaTime * 8f);
+				Vector3 slopeForward = Vector3.Lerp(animal.animalTransform.forward, Vector3.Cross(animal.animalTransform.right, hitInfo.normal).normalized, Time.deltaTime * 8f);
 				// Capping y at maxUpCoefficient limits how steeply the body can pitch up on a
 				// climb.
-				vector.y = Mathf.Min(vector.y, maxUpCoefficient);
+				slopeForward.y = Mathf.Min(slopeForward.y, maxUpCoefficient);
 				// LookAt keeps world up as the up hint, so only pitch changes here and roll stays
 				// level.
-				animal.animalTransform.LookAt(animal.animalTransform.position + vector, vecUp);
+				animal.animalTransform.LookAt(animal.animalTransform.position + slopeForward, vecUp);
 				return;
 			}
 			ray.direction = vecDown;
 			if (Physics.Raycast(ray, out hitInfo, 10f, layerMask, QueryTriggerInteraction.Ignore))
 			{
 				Vector3.Lerp(animal.animalTransform.up, hitInfo.normal, Time.deltaTime * 8f);
-				Vector3 vector2 = Vector3.Lerp(animal.animalTransform.forward, Vector3.Cross(animal.animalTransform.right, hitInfo.normal), Time.deltaTime * 8f);
-				vector2.y = Mathf.Min(vector2.y, maxUpCoefficient);
-				animal.animalTransform.LookAt(animal.animalTransform.position + vector2, vecUp);
+				Vector3 slopeForward = Vector3.Lerp(animal.animalTransform.forward, Vector3.Cross(animal.animalTransform.right, hitInfo.normal), Time.deltaTime * 8f);
+				slopeForward.y = Mathf.Min(slopeForward.y, maxUpCoefficient);
+				animal.animalTransform.LookAt(animal.animalTransform.position + slopeForward, vecUp);
 			}
 		}
 	}
@@ -76,8 +76,7 @@ public class MoveAbility : BaseMoveAbility
 	{
 		if (pathFindAbility.active)
 		{
-			var vector = pathFindAbility.moveDirection;
-			moveDirection = vector.XZ();
+			moveDirection = pathFindAbility.moveDirection.XZ();
 		}
 		if (((Bot)animal).mustLookOnTarget && pathFindAbility.TargetReached && pathFindAbility.target != null)
 		{
@@ -91,8 +90,8 @@ public class MoveAbility : BaseMoveAbility
 		base.UpdateAnimator();
 		// Strong sideways input (over 0.3) takes 0.3 off the current moveForward value before
 		// blending, so the roll eases off during hard turns.
-		float num = Mathf.Lerp(animal.animators[0].GetFloat("moveForward") - ((!(Mathf.Abs(moveDirection.x) > 0.3f)) ? 0f : 0.3f), moveDirection.z * speedMultiplier, Time.deltaTime * 12f);
-		RotateModel(num);
+		float forward = Mathf.Lerp(animal.animators[0].GetFloat("moveForward") - (Mathf.Abs(moveDirection.x) > 0.3f ? 0.3f : 0f), moveDirection.z * speedMultiplier, Time.deltaTime * 12f);
+		RotateModel(forward);
 	}
 
 	protected override void Move()
@@ -132,40 +131,35 @@ public class MoveAbility : BaseMoveAbility
 	/// </summary>
 	private Vector3 CheckContactedAnimals()
 	{
-		Vector3 vector = totalVelocity;
-		using (List<ContactPoint>.Enumerator enumerator = animalsContacts.GetEnumerator())
+		Vector3 velocity = totalVelocity;
+		foreach (ContactPoint contact in animalsContacts)
 		{
-			ContactPoint current;
-			while (enumerator.MoveNext())
+			if (!(velocity.sqrMagnitude >= 0.1f))
 			{
-				current = enumerator.Current;
-				if (!(vector.sqrMagnitude >= 0.1f))
-				{
-					break;
-				}
-				vector = (Vector3.Project(vector, -current.normal));
+				break;
 			}
+			velocity = Vector3.Project(velocity, -contact.normal);
 		}
 		animalsContacts.Clear();
-		return vector;
+		return velocity;
 	}
 
 	private void RotateModel(float forward)
 	{
 		if (animal.animators[0] != null && forward > 0f && rotateZ)
 		{
-			Transform transform = animal.animators[0].transform;
-			float num = -zRotateAngle * forward * moveDirection.x;
-			Vector3 eulerAngles = transform.eulerAngles;
+			Transform model = animal.animators[0].transform;
+			float targetZ = -zRotateAngle * forward * moveDirection.x;
+			Vector3 eulerAngles = model.eulerAngles;
 			// When the current z angle is above 180 the target gets 360 added, so it stays on the
 			// same side of the wrap as the current angle and the Lerp does not spin the long way
 			// round.
 			if (eulerAngles.z > 180f)
 			{
-				num += 360f;
+				targetZ += 360f;
 			}
-			transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, transform.eulerAngles.XY(num), Time.deltaTime * 4f);
-			var z = transform.eulerAngles.z;
+			model.eulerAngles = Vector3.Lerp(model.eulerAngles, model.eulerAngles.XY(targetZ), Time.deltaTime * 4f);
+			var z = model.eulerAngles.z;
 			// Mapping z back to -180..180 keeps the sideways shift signed; at full zRotateAngle
 			// the model moves zRotateOffset units (30° → 2 units).
 			if (z > 180f)
@@ -173,7 +167,7 @@ public class MoveAbility : BaseMoveAbility
 				z -= 360f;
 			}
 			z *= zRotateOffset / zRotateAngle;
-			transform.localPosition = transform.localPosition.YZ(z);
+			model.localPosition = model.localPosition.YZ(z);
 		}
 	}
 
@@ -205,11 +199,11 @@ public class MoveAbility : BaseMoveAbility
 		{
 			if (animator != null)
 			{
-				Transform transform = animator.transform;
+				Transform model = animator.transform;
 				// The model's local roll and offset set by RotateModel are reset so other movement
 				// modes start from a neutral pose.
-				transform.localRotation = Quaternion.identity;
-				transform.localPosition = Vector3.zero;
+				model.localRotation = Quaternion.identity;
+				model.localPosition = Vector3.zero;
 			}
 		}
 	}
@@ -229,8 +223,8 @@ public class MoveAbility : BaseMoveAbility
 
 	public override void AnimalOnCollisionStay(Collision col)
 	{
-		Animal component = col.collider.GetComponent<Animal>();
-		if (component != null)
+		Animal otherAnimal = col.collider.GetComponent<Animal>();
+		if (otherAnimal != null)
 		{
 			// Only the first contact of each collision is stored.
 			animalsContacts.Add(col.contacts[0]);
