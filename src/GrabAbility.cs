@@ -216,11 +216,11 @@ public class GrabAbility : ActiveAbility, IItemChecker
         var food = foodInMouth;
         if (food)
         {
-            GameObject v = food.gameObject;
+            GameObject foodObject = food.gameObject;
             // The Food component is removed first so it can no longer be found while its object is
             // destroyed.
             Destroy(food);
-            DestroyManager.Destroy(v, 0, false);
+            DestroyManager.Destroy(foodObject, 0, false);
         }
         else
         {
@@ -228,9 +228,9 @@ public class GrabAbility : ActiveAbility, IItemChecker
             yield break;
         }
 
-        Food g = Instantiate(FoodBag, animal.transform.position, Quaternion.identity).GetComponent<Food>();
-        g.isBag = true;
-        foodInMouth = g;
+        Food bag = Instantiate(FoodBag, animal.transform.position, Quaternion.identity).GetComponent<Food>();
+        bag.isBag = true;
+        foodInMouth = bag;
         foodInMouth.transform.parent = mouth;
 
         foodInMouth.transform.localPosition = Vector3.zero;
@@ -303,9 +303,9 @@ public class GrabAbility : ActiveAbility, IItemChecker
         // activator.
         if (foodInMouth == null)
         {
-            foreach (var item2 in abilitiesToDeactivate)
+            foreach (var ability in abilitiesToDeactivate)
             {
-                item2.RemoveDeactivator(this);
+                ability.RemoveDeactivator(this);
             }
         }
     }
