@@ -43,17 +43,16 @@ public class WaterSurfAbility : PassiveAbility
     {
         base.Act();
         // The bob height scales with the animal's Y scale.
-        float pos = amplitude;
-        float reverseAmplitude = pos * animal.animalTransform.localScale.y;
+        float scaledAmplitude = amplitude * animal.animalTransform.localScale.y;
         // The cast starts 10 units above and reaches up to twice the bob height below the body,
         // triggers included, so water colliders set as triggers count.
-        var ray = new List<RaycastHit>(Physics.RaycastAll(transform.position + Vector3.up * 10f, Vector3.down, 10f + reverseAmplitude * 2, layerMask, QueryTriggerInteraction.Collide));
-        if (ray.Exists(o => o.collider.gameObject.layer == waterLayer)) 
+        var hits = new List<RaycastHit>(Physics.RaycastAll(transform.position + Vector3.up * 10f, Vector3.down, 10f + scaledAmplitude * 2, layerMask, QueryTriggerInteraction.Collide));
+        if (hits.Exists(o => o.collider.gameObject.layer == waterLayer)) 
         {
-            var water = ray.Find(o => o.collider.gameObject.layer == waterLayer);
+            var water = hits.Find(o => o.collider.gameObject.layer == waterLayer);
             // Surfing holds only while the water surface is within one bob height below the body
             // or above it; otherwise normal movement returns.
-            if (water.point.y + reverseAmplitude >= transform.position.y)
+            if (water.point.y + scaledAmplitude >= transform.position.y)
             {
                 Activate();
                 var eulers = animal.animalTransform.eulerAngles;
@@ -63,11 +62,11 @@ public class WaterSurfAbility : PassiveAbility
                 {
                     eulers.x -= 360;
                 }
-                animal.animalTransform.rotation = Quaternion.Euler(Vector3.Lerp(eulers, VectorExtensions.YZ(animal.animalTransform.eulerAngles), refreshTime));
+                animal.animalTransform.rotation = Quaternion.Euler(Vector3.Lerp(eulers, animal.animalTransform.eulerAngles.YZ(), refreshTime));
                 if (animal.cc != null)
-                    animal.cc.Move((water.point.y - transform.position.y + reverseAmplitude * Mathf.Sin(Time.time * sinSpeed)) * Vector3.up);
+                    animal.cc.Move((water.point.y - transform.position.y + scaledAmplitude * Mathf.Sin(Time.time * sinSpeed)) * Vector3.up);
                 else
-                    animal.animalTransform.Translate((water.point.y - transform.position.y + reverseAmplitude * Mathf.Sin(Time.time * sinSpeed)) * Vector3.up);
+                    animal.animalTransform.Translate((water.point.y - transform.position.y + scaledAmplitude * Mathf.Sin(Time.time * sinSpeed)) * Vector3.up);
             }
             else
             {
