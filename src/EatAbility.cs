@@ -86,8 +86,7 @@ public class EatAbility : ActiveAbility, IItemChecker
 
                 if (satiety != null)
                 {
-                    var satietyRestore = (eff * currentFood.satietyRestore);
-                    satiety.Value += satietyRestore;
+                    satiety.Value += eff * currentFood.satietyRestore;
                 }
 
                 if (venom != null)

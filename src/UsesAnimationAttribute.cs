@@ -36,7 +36,6 @@ public class UsesAnimationAttribute : Attribute
     /// </summary>
     public static List<UsesAnimationAttribute> GetUsing(Type type)
     {
-        List<UsesAnimationAttribute> attr = type.GetCustomAttributes(typeof(UsesAnimationAttribute), true).Cast<UsesAnimationAttribute>().ToList();
-        return attr;
+        return type.GetCustomAttributes(typeof(UsesAnimationAttribute), true).Cast<UsesAnimationAttribute>().ToList();
     }
 }

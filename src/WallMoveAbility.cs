@@ -245,8 +245,7 @@ public class WallMoveAbility : BaseMoveAbility
     {
         if (pathFindAbility.active)
         {
-            Vector3 direction = pathFindAbility.moveDirection;
-            moveDirection = direction.XZ();
+            moveDirection = pathFindAbility.moveDirection.XZ();
         }
 
         // Once the bot reaches its target it turns toward it, limited to about rotateSpeed degrees
