@@ -60,11 +60,11 @@ public class LongJumpAbility : PassiveAbility
         {
             // For the player only: the button is usable while endurance covers enduranceCost (always
             // without Endurance).
-            var active = endurance == null || endurance.Value >= enduranceCost;
-            jumpButton.interactable = active;
+            var canJump = endurance == null || endurance.Value >= enduranceCost;
+            jumpButton.interactable = canJump;
             if (buttonCd)
             {
-                buttonCd.enabled = active;
+                buttonCd.enabled = canJump;
             }
         }
     }
