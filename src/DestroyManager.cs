@@ -31,14 +31,14 @@ public class DestroyManager : MonoBehaviour
 				return;
 			}
 			GameObject gameObject = target as GameObject;
-			if ((bool)gameObject)
+			if (gameObject)
 			{
 				fallStartPos = gameObject.transform.position;
 				// The cast starts half a unit above the object so a surface it is resting on can
 				// still be hit. It reaches 5 units down and ignores triggers.
 				Ray ray = new Ray(fallStartPos + Vector3.up * 0.5f, Vector3.down);
 				RaycastHit hitInfo;
-				if (Physics.SphereCast(ray, 0.25f, out hitInfo, 5f, (int)GamePrefabs.Prefabs.onDeathFallLayerMask, QueryTriggerInteraction.Ignore))
+				if (Physics.SphereCast(ray, 0.25f, out hitInfo, 5f, GamePrefabs.Prefabs.onDeathFallLayerMask, QueryTriggerInteraction.Ignore))
 				{
 					// A hit exactly at the world origin is treated as no hit, because a fallYPos
 					// of zero means "no fall" in DestroyCoroutine.
@@ -77,7 +77,7 @@ public class DestroyManager : MonoBehaviour
 	{
 		get
 		{
-			if ((bool)instance)
+			if (instance)
 			{
 				return instance;
 			}
@@ -160,11 +160,11 @@ public class DestroyManager : MonoBehaviour
 
 	private IEnumerator DestroyCoroutine(ObjectToDestroy target)
 	{
-		float num = Vector3.Distance(target.fallStartPos, target.fallYPos);
+		float fallDistance = Vector3.Distance(target.fallStartPos, target.fallYPos);
 		// The fall animation runs only if the ground point is set and distinct from the start,
 		// falling is still enabled, and the timer is nonzero. In every other case the coroutine
 		// simply waits out the timer.
-		if (num > 0f && target.fallYPos != Vector3.zero && target.fallOnGround && target.timer != 0f)
+		if (fallDistance > 0f && target.fallYPos != Vector3.zero && target.fallOnGround && target.timer != 0f)
 		{
 			Transform t = (target.target as GameObject).transform;
 			float elapsedTime = 0f;
@@ -175,11 +175,11 @@ public class DestroyManager : MonoBehaviour
 				// it. With g = 9.81 and d = 2, the object reaches the ground at about t = 0.45 s.
 				// Lerp clamps the factor to 1, so the object then rests there for the rest of the
 				// timer.
-				float num2 = (0f - Physics.gravity.y) * elapsedTime * elapsedTime / num;
-				Vector3 vector = Vector3.Lerp(target.fallStartPos, target.fallYPos, num2);
-				if ((bool)t)
+				float fallProgress = -Physics.gravity.y * elapsedTime * elapsedTime / fallDistance;
+				Vector3 position = Vector3.Lerp(target.fallStartPos, target.fallYPos, fallProgress);
+				if (t)
 				{
-					t.position = vector;
+					t.position = position;
 				}
 				yield return 0;
 			}
@@ -191,15 +191,15 @@ public class DestroyManager : MonoBehaviour
 		// The entry is removed from the list before the sink starts, so Cancel and RefreshTimer no
 		// longer see it during that phase.
 		objects.Remove(target);
-		GameObject gameObject = target.target as GameObject;
+		GameObject targetObject = target.target as GameObject;
 		target.coroutine = null;
-		if ((bool)gameObject)
+		if (targetObject)
 		{
-			gameObject.tag = "Untagged";
-			Food componentInChildren = gameObject.GetComponentInChildren<Food>();
-			if ((bool)componentInChildren)
+			targetObject.tag = "Untagged";
+			Food food = targetObject.GetComponentInChildren<Food>();
+			if (food)
 			{
-				Destroy(componentInChildren);
+				Destroy(food);
 			}
 			StartCoroutine(GoToGround(target));
 		}
@@ -211,31 +211,28 @@ public class DestroyManager : MonoBehaviour
 
 	private IEnumerator GoToGround(ObjectToDestroy target)
 	{
-		Transform transform = (target.target as GameObject).transform;
-		Collider[] componentsInChildren = transform.GetComponentsInChildren<Collider>();
-		Collider[] array = componentsInChildren;
-		foreach (Collider collider in array)
+		Transform targetTransform = (target.target as GameObject).transform;
+		foreach (Collider collider in targetTransform.GetComponentsInChildren<Collider>())
 		{
 			// Colliders are turned into triggers so the object can sink through the ground instead
 			// of resting on it.
 			collider.isTrigger = true;
 		}
-		float num = 0f;
-		Vector3 vector = Vector3.down;
-		while (num > -2f)
+		float depth = 0f;
+		while (depth > -2f)
 		{
 			// The object sinks at 0.3 units per second for 2 units, about 6.7 s. It stops early if
 			// the transform is destroyed.
-			float num2 = Time.deltaTime * 0.3f;
-			if ((bool)transform)
+			float step = Time.deltaTime * 0.3f;
+			if (targetTransform)
 			{
-				transform.position += vector * num2;
+				targetTransform.position += Vector3.down * step;
 			}
 			else
 			{
-				num = -2f;
+				depth = -2f;
 			}
-			num -= num2;
+			depth -= step;
 			yield return 0;
 		}
 		UnityEngine.Object.Destroy(target.target);
