@@ -40,7 +40,7 @@ public class SmoothFollow : MonoBehaviour
     {
         transform = base.transform;
 		
-		if ((bool)target)
+		if (target)
 			transform.Set(target, false, false);
 	}
 
