@@ -55,11 +55,9 @@ public class Bot : Animal
                 // Without MapController the mark height defaults to 30.
                 mapMark = Instantiate(tempMark, transform.position.XZ(!MapController.Instance ? 30 : MapController.Instance.cameraHeight), tempMark.transform.rotation);
                 mapMark.transform.SetParent(GameManager.Instance.mapMarksContainer);
-                Renderer temp = mapMark.GetComponentInChildren<Renderer>();
                 // .material makes a per-renderer copy, so the colour change affects only this
                 // mark.
-                Material temp2 = temp.material;
-                temp2.color = tempColor;
+                mapMark.GetComponentInChildren<Renderer>().material.color = tempColor;
             }
         }
         else if (GetAbility<GrabbedAbility>())
@@ -73,9 +71,7 @@ public class Bot : Animal
                 GameObject tempMark = GamePrefabs.Prefabs.mapMark;
                 mapMark = Instantiate(tempMark, transform.position.XZ(!MapController.Instance ? 30 : MapController.Instance.cameraHeight), tempMark.transform.rotation);
                 mapMark.transform.SetParent(GameManager.Instance.mapMarksContainer);
-                Renderer temp = mapMark.GetComponentInChildren<Renderer>();
-                Material temp2 = temp.material;
-                temp2.color = Color.yellow;
+                mapMark.GetComponentInChildren<Renderer>().material.color = Color.yellow;
             }
         }
         else if (GetAbility<BossAbility>())
@@ -89,9 +85,7 @@ public class Bot : Animal
                 GameObject tempMark = GamePrefabs.Prefabs.mapMark;
                 mapMark = Instantiate(tempMark, transform.position.XZ(!MapController.Instance ? 30 : MapController.Instance.cameraHeight), tempMark.transform.rotation);
                 mapMark.transform.parent = GameManager.Instance.mapMarksContainer;
-                Renderer temp = mapMark.GetComponentInChildren<Renderer>();
-                Material temp2 = temp.material;
-                temp2.color = Color.red;
+                mapMark.GetComponentInChildren<Renderer>().material.color = Color.red;
             }
         }
     }
