@@ -95,9 +95,9 @@ public class AdditionalControls : MonoBehaviour
     {
         // While the other direction's button is active, releasing a button sets that direction: 1
         // when backward is released, -1 when forward is, not always 0.
-        bool footlessCheck = button.forward && backwardButton.active;
-        bool footfulCheck = !button.forward && forwardButton.active;
-        if (!footlessCheck && !footfulCheck)
+        bool backwardHeld = button.forward && backwardButton.active;
+        bool forwardHeld = !button.forward && forwardButton.active;
+        if (!backwardHeld && !forwardHeld)
             UpdateVirtualAxis(0f);
         else
             UpdateVirtualAxis(!button.forward ? 1 : -1);
