@@ -40,16 +40,16 @@ public class WorldInit : MonoBehaviour
 		for (int i = 0; i < dontDestroyOnLoadPrefabs.Length; i++) {
 			// The check is by prefab asset; duplicates within the array are spawned only once.
 			if (!instantiatedObjects.Contains (dontDestroyOnLoadPrefabs[i])) {
-				GameObject prefab = Instantiate (dontDestroyOnLoadPrefabs [i]);
-				DontDestroyOnLoad (prefab);
+				GameObject spawned = Instantiate (dontDestroyOnLoadPrefabs [i]);
+				DontDestroyOnLoad (spawned);
 				instantiatedObjects.Add (dontDestroyOnLoadPrefabs [i]);
 			}
 		}
 
 		if (randomSpawn != null && randomSpawn.Length > 0) {
-			GameObject var = randomSpawn.RandomItem ();
-			if (var != null) {
-				Instantiate (var);
+			GameObject randomPrefab = randomSpawn.RandomItem ();
+			if (randomPrefab != null) {
+				Instantiate (randomPrefab);
 			}
 		}
 
