@@ -108,14 +108,14 @@ public class ScrollViewHelper : MonoBehaviour
 
     private IEnumerator MoveScrollCoroutine()
     {
-        float a = float.PositiveInfinity;
+        float distance = float.PositiveInfinity;
 
         // Halves the gap each frame and stops within 0.01 of the target, e.g. 0 to 1 takes 7
         // frames.
-        while (scrollRect.horizontalNormalizedPosition != scrollTarget && a > 0.01f)
+        while (scrollRect.horizontalNormalizedPosition != scrollTarget && distance > 0.01f)
         {
             scrollRect.horizontalNormalizedPosition = Mathf.Lerp(scrollRect.horizontalNormalizedPosition, scrollTarget, 0.5f);
-            a = Mathf.Abs(scrollTarget - scrollRect.horizontalNormalizedPosition);
+            distance = Mathf.Abs(scrollTarget - scrollRect.horizontalNormalizedPosition);
             yield return 0;
         }
     }
