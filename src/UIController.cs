@@ -477,10 +477,10 @@ public class UIController : MonoBehaviour
         
         while (time + duration > (ignoreTimeScale ? Time.realtimeSinceStartup : Time.time))
         {
-            var time1 = ignoreTimeScale ? Time.realtimeSinceStartup : Time.time;
+            var now = ignoreTimeScale ? Time.realtimeSinceStartup : Time.time;
             // t stays below 1 inside the loop, so the fill never quite reaches targetValue. A
             // duration of 0 skips the loop, which avoids dividing by zero.
-            var t = (time1 - time)/ duration;
+            var t = (now - time)/ duration;
   
             var v = startValue + (targetValue - startValue) * t;
             bar.fillAmount = v;
