@@ -32,10 +32,10 @@ public class GridLayoutScaler : MonoBehaviour {
             if (canvasWidth > layoutWidth) {
                 // When the shown tabs overflow, cells shrink proportionally; e.g. width 300, 4
                 // cells of 100 with 10 spacing make 430, so cells become about 69.8.
-                var f = layoutWidth * cellWidth / canvasWidth;
+                var newCellWidth = layoutWidth * cellWidth / canvasWidth;
                 if(spacingX > 0)
-                    this.layoutGroup.spacing = new Vector2(spacingX * (f / cellWidth), spacingY); ;
-                this.layoutGroup.cellSize = new Vector2(f, cellHeight);
+                    this.layoutGroup.spacing = new Vector2(spacingX * (newCellWidth / cellWidth), spacingY); ;
+                this.layoutGroup.cellSize = new Vector2(newCellWidth, cellHeight);
             }
         }
     }
