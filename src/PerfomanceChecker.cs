@@ -41,23 +41,23 @@ public class PerfomanceChecker : MonoBehaviour {
 
 	IEnumerator CheckPerfomanceGrade () {
 		yield return new WaitForSeconds (3);
-		float startFrames = Time.frameCount;
+		float windowEnd = Time.frameCount;
 		// Starting 10000 frames back makes the first check read as 10000 frames, so the grade
 		// never rises on the first pass.
-		float difference = Time.frameCount - 10000;
+		float windowStart = Time.frameCount - 10000;
 		while (true) {
-			startFrames = Time.frameCount;
+			windowEnd = Time.frameCount;
 			// Fewer than 290 frames in the 10-second window (about 29 fps) raises the grade by
 			// one. The grade is saved to PlayerPrefs so it carries over between launches, and each
 			// slow window raises it again.
-			if (startFrames - difference < 290) {
-				Debug.Log ((startFrames - difference) + " frames per 10 seconds");
+			if (windowEnd - windowStart < 290) {
+				Debug.Log ((windowEnd - windowStart) + " frames per 10 seconds");
 				perfomanceGrade++;
 				PlayerPrefs.SetInt ("PerfomanceGrade", perfomanceGrade);
 				UpdatePerfomanceGrade ();
 				yield return new WaitForSeconds (3);
 			}
-			difference = Time.frameCount;
+			windowStart = Time.frameCount;
 			yield return new WaitForSeconds (10);
 		}
 	}
