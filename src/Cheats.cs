@@ -36,7 +36,7 @@ public class Cheats : MonoBehaviour
         {
             if (instance == null)
                 instance = FindObjectOfType<Cheats>();
-            if (!yptum1451mHcJ66069466VdsVbWsCP.cheats && instance != null)
+            if (!GameSettingsFlags.cheats && instance != null)
             {
                 Destroy(instance.gameObject);
                 return null;
@@ -52,7 +52,7 @@ public class Cheats : MonoBehaviour
 
     private void Awake()
     {
-        if (!yptum1451mHcJ66069466VdsVbWsCP.cheats)
+        if (!GameSettingsFlags.cheats)
         {
             Destroy(gameObject);
             return;

@@ -23,7 +23,7 @@ public class CrosspromoButton : MonoBehaviour
 
     private void Awake()
     {
-        yptum1451mHcJ66069466VdsVbWsCP.OnResetCrosspromo += OnReset;
+        GameSettingsFlags.OnResetCrosspromo += OnReset;
         CrosspromoLoader.OnNewItemIsReady += AddNewItem;
     }
 
@@ -31,7 +31,7 @@ public class CrosspromoButton : MonoBehaviour
     {
         // Takes a fresh list of ready ids each time the button is shown.
         itemsId = CrosspromoLoader.ItemsID;
-        OnReset(yptum1451mHcJ66069466VdsVbWsCP.Crosspromo);
+        OnReset(GameSettingsFlags.Crosspromo);
     }
 
     /// <summary>
@@ -41,11 +41,11 @@ public class CrosspromoButton : MonoBehaviour
     {
         SetActive(state);
 
-        state &= yptum1451mHcJ66069466VdsVbWsCP.Ads;
+        state &= GameSettingsFlags.Ads;
 
         if (state)
         {
-            CrosspromoLoader.LoadCrosspromo(yptum1451mHcJ66069466VdsVbWsCP.crosspromoJson);
+            CrosspromoLoader.LoadCrosspromo(GameSettingsFlags.crosspromoJson);
         }
     }
 
@@ -54,7 +54,7 @@ public class CrosspromoButton : MonoBehaviour
     /// </summary>
     private void SetActive(bool state)
     {
-        state &= yptum1451mHcJ66069466VdsVbWsCP.Ads;
+        state &= GameSettingsFlags.Ads;
 
         if (!state)
         {
@@ -129,7 +129,7 @@ public class CrosspromoButton : MonoBehaviour
             itemsId.Add(id);
         }
         // Re-evaluated so a hidden button appears once an icon arrives.
-        SetActive(yptum1451mHcJ66069466VdsVbWsCP.Crosspromo);
+        SetActive(GameSettingsFlags.Crosspromo);
     }
 
     public void ShowCrosspromo()
@@ -141,7 +141,7 @@ public class CrosspromoButton : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
-        yptum1451mHcJ66069466VdsVbWsCP.OnResetCrosspromo -= OnReset;
+        GameSettingsFlags.OnResetCrosspromo -= OnReset;
         CrosspromoLoader.OnNewItemIsReady -= AddNewItem;
     }
 }

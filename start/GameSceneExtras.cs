@@ -9,7 +9,7 @@ using System.Text.Json;
 using BralaRel;
 using UnityEngine;
 using UnityEngine.UI;
-using Flags = yptum1451mHcJ66069466VdsVbWsCP;
+using Flags = GameSettingsFlags;
 using GameState = BralaRel.GameManager.GameState;
 using Object = UnityEngine.Object;
 

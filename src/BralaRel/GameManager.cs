@@ -391,7 +391,7 @@ namespace BralaRel
 
         public void TapEnableCheats(bool left)
         {
-            if (yptum1451mHcJ66069466VdsVbWsCP.cheats)
+            if (GameSettingsFlags.cheats)
             {
                 if (Cheats.Instance != null)
                 {

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// The game's settings flags: cheat panel, ads and cross-promotion. All off by default.
 /// </summary>
-public static class yptum1451mHcJ66069466VdsVbWsCP
+public static class GameSettingsFlags
 {
     public static bool cheats = false;
 
