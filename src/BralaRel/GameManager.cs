@@ -135,16 +135,16 @@ namespace BralaRel
 
         public void ButtonNextPanel()
         {
-            int num = this.panels.IndexOf(this.currentPanel);
-            print("====>num:" + num);
+            int currentIndex = this.panels.IndexOf(this.currentPanel);
+            print("====>num:" + currentIndex);
 
             // Walks forward from the current panel to the first entry whose state is different.
             // This only works if panels that share a state sit next to each other in the list. For
             // example, with states [Menu, Menu, SelectMode] and the current panel at index 0, the
             // walk stops at index 2. If no later state differs, nothing happens.
-            for (int i = num; i < this.panels.Count; i++)
+            for (int i = currentIndex; i < this.panels.Count; i++)
             {
-                if (this.panels[num].state != this.panels[i].state)
+                if (this.panels[currentIndex].state != this.panels[i].state)
                 {
                     print("====>num2:" + i);
                     // The ad is tied to list position 2, not to a particular state. Reordering the
@@ -168,14 +168,14 @@ namespace BralaRel
         }
         public void ButtonPrevPanel()
         {
-            string adAdType = "native";
+            string adType = "native";
             if (PlayerPrefs.GetString("PHONE") == "XIAOMI")
             {
-                adAdType = "interstitial";
+                adType = "interstitial";
             }
             else if (PlayerPrefs.GetString("PHONE") == "OPPO")
             {
-                adAdType = "native";
+                adType = "native";
             }
             // The ad type defaults to native. Only the XIAOMI brand saved in prefs gets
             // interstitial.
@@ -183,7 +183,7 @@ namespace BralaRel
             {
                 new AndroidJavaClass("com.kdivs.KdTool").CallStatic("showKds", new object[]
                 {
-                            adAdType,
+                            adType,
                             12
                 });
             }
@@ -194,13 +194,13 @@ namespace BralaRel
 
 
             
-            int num = this.panels.IndexOf(this.currentPanel);
-            print("====>num:" + num);
+            int currentIndex = this.panels.IndexOf(this.currentPanel);
+            print("====>num:" + currentIndex);
             // Walks backward and stops at the last entry of the previous state group, the mirror
             // of ButtonNextPanel. From the first group nothing happens.
-            for (int i = num; i >= 0; i--)
+            for (int i = currentIndex; i >= 0; i--)
             {
-                if (this.panels[num].state != this.panels[i].state)
+                if (this.panels[currentIndex].state != this.panels[i].state)
                 {
                     print("====>num2:" + i);
 
