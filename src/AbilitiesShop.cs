@@ -113,8 +113,7 @@ public class AbilitiesShop : ShopPanel
         if (upgradable.ability == null)
             throw new System.Exception("В магазине " + this.name + " лишняя абилка " +
                                        upgradable.abilityTypeName + "!");
-        string name = "Ability_" + upgradable.ability.GetType().FullName + "_skin" + skin;
-        return name;
+        return "Ability_" + upgradable.ability.GetType().FullName + "_skin" + skin;
     }
 
     private string AbilityName(BuyableAbility buyable, int skin)
@@ -122,8 +121,7 @@ public class AbilitiesShop : ShopPanel
         if (buyable.ability == null)
             throw new System.Exception("В магазине " + this.name + " лишняя абилка " +
                                        buyable.abilityTypeName + "!");
-        string name = "Ability_" + buyable.ability.GetType().FullName + "_skin" + skin;
-        return name;
+        return "Ability_" + buyable.ability.GetType().FullName + "_skin" + skin;
     }
     
     private void LoadPlayerPrefs()
