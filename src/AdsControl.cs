@@ -123,7 +123,7 @@ public class AdsControl : MonoBehaviour
 		}
 	}
 
-	private void PlayerDamaged(UnityEngine.Object obj, Health health, string str)
+	private void PlayerDamaged(UnityEngine.Object source, Health health, string message)
 	{
 		// если есть последний урон, то не показывать
 		if (useLastDamageAds && IntervalAds.Instance)
