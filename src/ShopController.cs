@@ -129,8 +129,8 @@ public class ShopController : MonoBehaviour
 		SelectTab(tabs.FindIndex(o => o.show && o.panel!=null));
 		if (ShopOverlay) {
 			// The overlay is shown only when the active scene is named "game" or "Game".
-			var flag = SceneManager.GetActiveScene().name.CompareTo("game") == 0 || SceneManager.GetActiveScene().name.CompareTo("Game") == 0;
-			ShopOverlay.SetActive(flag);
+			var isGameScene = SceneManager.GetActiveScene().name.CompareTo("game") == 0 || SceneManager.GetActiveScene().name.CompareTo("Game") == 0;
+			ShopOverlay.SetActive(isGameScene);
 		}
 	}
 	void OnDisable() {
